@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MyTool.sub_DrawHxgInfo
+{
+    /// <summary>
+    /// 型钢桩平面/剖面绘制信息窗口：平面和剖面共用，只是块名前缀不同（HxgP / HxgS）
+    /// </summary>
+    public partial class DrawHxgInfo : Window
+    {
+        private SQLiteDatabaseManager databaseManager;
+        private int currentProjectId;
+
+        // 图块名称前缀
+        private string blockNamePrefix;
+
+        public string BlockName => BlockNameTextBox.Text;
+        public string BlockCenterText => BlockCenterTextTextBox.Text;
+        /// <summary>
+        /// 型钢类型（700 / 500）
+        /// </summary>
+        public string SelectedOption => PileTypeComboBox.Text;
+        /// <summary>
+        /// H型钢规格，如 700*300*13*24
+        /// </summary>
+        public string HTypeText => HTypeComboBox.Text;
+        /// <summary>
+        /// 排数，文本由调用方解析
+        /// </summary>
+        public string RowofPile => RowofPileTextBox.Text;
+        /// <summary>
+        /// 地面标高(m)，文本由调用方解析
+        /// </summary>
+        public string GroundElevationLevel => GroundElevationTextBox.Text;
+
+        // 以下数值在点击绘制时解析，解析失败不会关闭窗口
+        public double PileDiameter { get; private set; }
+        public double PileTopElevation { get; private set; }
+        public double PileLengthValue { get; private set; }
+        public double FoundationDepth { get; private set; }
+
+        /// <summary>
+        /// 选中的剖面ID，-1表示未选择剖面
+        /// </summary>
+        public int SelectedProfileId { get; private set; } = -1;
+
+        /// <summary>
+        /// 选中剖面的放坡信息（单位：米），未选择剖面时为空列表
+        /// </summary>
+        public List<SlopeInfo> SlopeInfoList { get; private set; } = new List<SlopeInfo>();
+
+        public DrawHxgInfo()
+        {
+            InitializeComponent();
+            blockNamePrefix = "Hxg";
+        }
+
+        public DrawHxgInfo(SQLiteDatabaseManager dbManager, int projectId) : this()
+        {
+            databaseManager = dbManager;
+            currentProjectId = projectId;
+            this.Loaded += (s, e) => LoadProfiles();
+        }
+
+        // 设置图块名称前缀
+        public void SetBlockNamePrefix(string prefix)
+        {
+            blockNamePrefix = prefix;
+        }
+
+        // 设置默认的图块名称：前缀 + 选中剖面名称，未选择剖面时使用前缀 + "1"
+        public void SetDefaultBlockName()
+        {
+            ProfileInfo selectedProfile = ProfileListView.SelectedItem as ProfileInfo;
+            BlockNameTextBox.Text = blockNamePrefix + (selectedProfile != null ? selectedProfile.ProfileName : "1");
+        }
+
+        /// <summary>
+        /// 加载当前项目的剖面列表；未打开项目时列表为空，平面绘制不需要剖面
+        /// </summary>
+        private void LoadProfiles()
+        {
+            if (databaseManager == null || currentProjectId == -1)
+            {
+                return;
+            }
+            try
+            {
+                DataTable dtProfiles = databaseManager.GetProfilesByProject(currentProjectId);
+                List<ProfileInfo> profiles = new List<ProfileInfo>();
+                foreach (DataRow row in dtProfiles.Rows)
+                {
+                    profiles.Add(new ProfileInfo
+                    {
+                        ProfileId = Convert.ToInt32(row["ProfileId"]),
+                        ProfileIndex = Convert.ToInt32(row["ProfileIndex"]),
+                        ProfileName = row["ProfileName"].ToString(),
+                        WallType = row["WallType"].ToString(),
+                        FoundationDepth = row["FoundationDepth"] != DBNull.Value ? Convert.ToDouble(row["FoundationDepth"]) : 0,
+                        GroundElevation = row["GroundElevation"] != DBNull.Value ? Convert.ToDouble(row["GroundElevation"]) : 0
+                    });
+                }
+                ProfileListView.ItemsSource = profiles;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>
+        /// 选择剖面：记录剖面ID，带出该剖面的标高、桩参数和放坡信息
+        /// </summary>
+        private void ProfileListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ProfileInfo profile = ProfileListView.SelectedItem as ProfileInfo;
+            if (profile == null)
+            {
+                return;
+            }
+            try
+            {
+                SelectedProfileId = profile.ProfileId;
+                SlopeInfoList = new List<SlopeInfo>();
+                SetDefaultBlockName();
+                GroundElevationTextBox.Text = profile.GroundElevation.ToString();
+                FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
+
+                DataTable dtData = databaseManager.GetSmwDataByProfile(profile.ProfileId);
+                if (dtData.Rows.Count > 0)
+                {
+                    DataRow row = dtData.Rows[0];
+                    PileTopElevationTextBox.Text = row["PileTopElevation"].ToString();
+                    PileLengthTextBox.Text = row["PileLength"].ToString();
+                    PileDiameterTextBox.Text = row["PileDiameter"].ToString();
+                    RowofPileTextBox.Text = row["RowofPile"].ToString();
+                    BlockCenterTextTextBox.Text = row["BlockCenterText"].ToString();
+                }
+
+                DataTable dtSlopes = databaseManager.GetSlopeInfoByProfileId(profile.ProfileId);
+                foreach (DataRow row in dtSlopes.Rows)
+                {
+                    SlopeInfoList.Add(new SlopeInfo
+                    {
+                        SlopeHeight = Convert.ToDouble(row["SlopeHeight"]),
+                        SlopeWidth = Convert.ToDouble(row["SlopeWidth"]),
+                        PlatformWidth = Convert.ToDouble(row["PlatformWidth"])
+                    });
+                }
+                SlopeListView.ItemsSource = SlopeInfoList;
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("加载剖面信息失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        /// <summary>
+        /// 解析文本框中的数字；不是数字时提示并返回false
+        /// </summary>
+        private static bool ReadNumber(TextBox box, string label, out double value)
+        {
+            if (double.TryParse(box.Text, out value))
+            {
+                return true;
+            }
+            MessageBox.Show(label + "不是有效的数字，请检查输入！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+            box.Focus();
+            return false;
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (string.IsNullOrWhiteSpace(BlockName))
+            {
+                MessageBox.Show("块名不能为空！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                BlockNameTextBox.Focus();
+                return;
+            }
+            if (!ReadNumber(PileDiameterTextBox, "桩径", out double pileDiameter)
+                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
+                || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
+                || !ReadNumber(RowofPileTextBox, "排数", out double rowofPile)
+                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
+                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
+            {
+                return;
+            }
+            PileDiameter = pileDiameter;
+            PileTopElevation = pileTopElevation;
+            PileLengthValue = pileLength;
+            FoundationDepth = foundationDepth;
+
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void CancelButton_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = false;
+            this.Close();
+        }
+    }
+}
