@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 using Autodesk.AutoCAD.Windows;
-using MyTool.Services;
 
 namespace MyTool.CADMainView
 {

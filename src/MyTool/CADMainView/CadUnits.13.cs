@@ -222,7 +222,7 @@ namespace MyTool.CADMainView
                     Point3d insertionPoint = ppr.Value;
 
                     // Create a table
-                    Table table = new Table();
+                    var table = new Autodesk.AutoCAD.DatabaseServices.Table();
                     table.TableStyle = db.Tablestyle;
                     // Two rows above the data, title and headers, so data starts at row 2. With no
                     // matching blocks the table has just these two rows.

@@ -264,7 +264,7 @@ namespace MyTool.CADMainView
                     // 列数：原型钢块符号列、H型钢列、H型钢顶标高、H型钢底标高、H型钢长、间距、数量列（已符合要求，直接使用用户输入）
 
                     // 创建表格：每种类型种的型钢符号唯一，记录该型钢块数量
-                    Table table = new Table();
+                    var table = new Autodesk.AutoCAD.DatabaseServices.Table();
                     // The table uses the drawing's current table style; row height and column
                     // width below override it for every row and column.
                     table.TableStyle = db.Tablestyle;

@@ -239,7 +239,7 @@ namespace MyTool.CADMainView
                     Point3d center = pprCenter.Value;
 
                     // 4. 创建Cad数据表对象
-                    Table cadTable = new Table();
+                    var cadTable = new Autodesk.AutoCAD.DatabaseServices.Table();
                     cadTable.TableStyle = db.Tablestyle;
                     // There are two rows above the data: row 0 holds the title and row 1 the
                     // column headers, so data starts at row 2. For example, 3 groups need 5 rows.

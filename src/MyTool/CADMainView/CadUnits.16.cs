@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
-using MyTool.Service;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -347,7 +346,7 @@ namespace MyTool.CADMainView
                     Point3d insertionPoint = pointResult.Value;
                     
                     // 使用用户自定义的表格行数和列数
-                    Table table = new Table();
+                    var table = new Autodesk.AutoCAD.DatabaseServices.Table();
                     table.TableStyle = db.Tablestyle; // 设置表格样式
                     // Rows are one per distinct block name, plus the title and header rows.
                     table.NumRows = reorderedAttributes.Count + 2; // 表头 + 数据行

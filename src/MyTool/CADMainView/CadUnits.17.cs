@@ -286,7 +286,7 @@ namespace MyTool.CADMainView
                     Point3d insertionPoint = ppr.Value;
 
                     // 创建表格
-                    Table acTable = new Table();
+                    var acTable = new Autodesk.AutoCAD.DatabaseServices.Table();
                     acTable.TableStyle = db.Tablestyle;
 
                     // 设置表格行数和列数

@@ -11,7 +11,6 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 
-using MyTool.Model;
 
 using Color = System.Drawing.Color;
 using Exception = System.Exception;
