@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using FileProcessing = MyTool.MergeText.FileProcessing;
 
 namespace DaltaTo
 {

@@ -3,7 +3,7 @@ using System.IO;
 using Spire.Doc;
 using Spire.Doc.Documents;
 using Spire.Doc.Fields;
-using DaltaTo.FileProcessing;
+using MyTool.MergeText.FileProcessing;
 
 namespace DaltaTo
 {

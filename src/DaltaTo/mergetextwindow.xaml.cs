@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using DaltaTo.FileProcessing;
+using MyTool.MergeText.FileProcessing;
 using System.Windows.Controls;
 using System.Windows.Input;
 using MyTool;
