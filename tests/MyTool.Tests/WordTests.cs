@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DaltaTo;
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
+using MyTool.MergeText.FileProcessing;
+using Xunit;
+using W = DocumentFormat.OpenXml.Wordprocessing;
+
+namespace MyTool.Tests
+{
+    public class WordTests
+    {
+        private readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+        private static W.Paragraph P(string text) => new W.Paragraph(new W.Run(new W.Text(text)));
+
+        private static W.Table T(params string[][] rows) =>
+            new W.Table(new OpenXmlElement[] { new W.TableProperties(), new W.TableGrid(rows[0].Select(c => new W.GridColumn())) }
+                .Concat(rows.Select(r => new W.TableRow(r.Select(c => new W.TableCell(P(c)))))));
+
+        private static IEnumerable<W.Paragraph> Cover(string first, int count) =>
+            new[] { P(first) }.Concat(Enumerable.Range(2, count - 1).Select(i => P("封面" + i)));
+
+        private string Docx(string name, Func<MainDocumentPart, IEnumerable<OpenXmlElement>> body)
+        {
+            string path = Path.Combine(_dir, name);
+            using (var doc = WordprocessingDocument.Create(path, WordprocessingDocumentType.Document))
+            {
+                MainDocumentPart main = doc.AddMainDocumentPart();
+                main.Document = new W.Document(new W.Body(body(main)));
+            }
+            return path;
+        }
+
+        // An 800 × 400 pt picture in its own paragraph.
+        private static W.Paragraph Picture(MainDocumentPart main)
+        {
+            ImagePart image = main.AddImagePart(ImagePartType.Png);
+            image.FeedData(new MemoryStream(Convert.FromBase64String(
+                "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==")));
+            string ext = "<wp:extent cx=\"10160000\" cy=\"5080000\"/>";
+            return new W.Paragraph(new W.Run("<w:r xmlns:w=\"http://schemas.openxmlformats.org/wordprocessingml/2006/main\"><w:drawing>" +
+                "<wp:inline xmlns:wp=\"http://schemas.openxmlformats.org/drawingml/2006/wordprocessingDrawing\">" + ext +
+                "<wp:docPr id=\"7\" name=\"p\"/><a:graphic xmlns:a=\"http://schemas.openxmlformats.org/drawingml/2006/main\">" +
+                "<a:graphicData uri=\"http://schemas.openxmlformats.org/drawingml/2006/picture\"><pic:pic xmlns:pic=\"http://schemas.openxmlformats.org/drawingml/2006/picture\">" +
+                "<pic:nvPicPr><pic:cNvPr id=\"0\" name=\"p\"/><pic:cNvPicPr/></pic:nvPicPr><pic:blipFill>" +
+                "<a:blip r:embed=\"" + main.GetIdOfPart(image) + "\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"/>" +
+                "<a:stretch><a:fillRect/></a:stretch></pic:blipFill><pic:spPr><a:xfrm><a:off x=\"0\" y=\"0\"/><a:ext cx=\"10160000\" cy=\"5080000\"/></a:xfrm>" +
+                "<a:prstGeom prst=\"rect\"/></pic:spPr></pic:pic></a:graphicData></a:graphic></wp:inline></w:drawing></w:r>"));
+        }
+
+        [Fact]
+        public void MergeGivesOneCalculationBook()
+        {
+            string qmx = Docx("qmx.docx", m => Cover("启明星 计算书", 32).Cast<OpenXmlElement>()
+                .Concat(new OpenXmlElement[] { P("QMX正文"), Picture(m), T(new[] { "a", "b" }) }));
+            string lz = Docx("lz.docx", m => Cover("理正 深基坑", 11).Concat(new[] { P("理正正文") }));
+            string output = Path.Combine(_dir, "out.docx");
+
+            WordMergeService.MergeAndFormatFiles(new[] { qmx, lz, Path.Combine(_dir, "missing.docx") },
+                new[] { "A-A", "B-B", "" }, new[] { FileType.Qimingxing, FileType.Milevel, FileType.Milevel }, output);
+
+            using (var source = WordprocessingDocument.Open(qmx, false))
+                Assert.Equal(34, source.MainDocumentPart.Document.Body.Elements<W.Paragraph>().Count());
+            using (var doc = WordprocessingDocument.Open(output, false))
+            {
+                Assert.Empty(new OpenXmlValidator().Validate(doc));
+                W.Body body = doc.MainDocumentPart.Document.Body;
+                Assert.Equal(new[] { "计算书", "1.1 A-A", "QMX正文", "", "", "1.2 B-B", "理正正文", "1.3 剖面3", "【理正计算书】", "此计算书内容待补充。" },
+                    body.Elements<W.Paragraph>().Select(p => p.InnerText));
+                Assert.Equal("a", body.Elements<W.Table>().Single().Descendants<W.TableCell>().First().InnerText);
+                Assert.Equal("28", body.Descendants<W.FontSize>().First().Val.Value);
+                var sections = body.Descendants<W.SectionProperties>().ToList();
+                Assert.Equal(4, sections.Count);
+                Assert.All(sections.Skip(1), s => Assert.Equal(2, (int)s.GetFirstChild<W.Columns>().ColumnCount.Value));
+                Assert.All(sections, s => Assert.Equal(23811U, s.GetFirstChild<W.PageSize>().Width.Value));
+
+                // The picture came along with its image part and was shrunk to the column width (about 320.6 pt).
+                var blip = body.Descendants<DocumentFormat.OpenXml.Drawing.Blip>().Single();
+                Assert.IsAssignableFrom<ImagePart>(doc.MainDocumentPart.GetPartById(blip.Embed));
+                var extent = body.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent>().Single();
+                Assert.InRange(extent.Cx.Value / 12700.0, 320, 321);
+                Assert.InRange(extent.Cy.Value / 12700.0, 160, 161);
+            }
+        }
+
+        [Fact]
+        public void ImportRecognisesReportType()
+        {
+            var service = new FileImportService();
+            string doc = Path.Combine(_dir, "old.doc");
+            File.WriteAllBytes(doc, new byte[] { 0xD0, 0xCF, 0x11, 0xE0, 1, 2, 3 });
+
+            Assert.Equal(FileType.Qimingxing, service.IdentifyFileType(Docx("a.docx", m => new[] { P("x"), P("QMX 启明星") })));
+            Assert.Equal(FileType.Milevel, service.IdentifyFileType(Docx("b.docx", m => new[] { P("理正软件") })));
+            Assert.Equal(FileType.Unknown, service.IdentifyFileType(Docx("c.docx", m => new[] { P("普通文档") })));
+            Assert.Equal(FileType.Unknown, service.IdentifyFileType(doc));
+            Assert.False(service.ImportFile(doc).Success);
+        }
+    }
+}
