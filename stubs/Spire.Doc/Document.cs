@@ -134,7 +134,7 @@ namespace Spire.Doc
                         e.SetAttribute(new OpenXmlAttribute(a.Prefix, a.LocalName, a.NamespaceUri, id));
                 }
                 if (e is W.ParagraphStyleId || e is W.RunStyle || e is W.TableStyle)
-                    CopyStyle(source, ((W.String253Type)e).Val?.Value);
+                    CopyStyle(source, e.GetAttributes().FirstOrDefault(a => a.LocalName == "val").Value);
                 else if (e is W.NumberingId num && num.Val != null && num.Val.Value != 0)
                     num.Val = MapNumbering(source, num.Val.Value);
             }
