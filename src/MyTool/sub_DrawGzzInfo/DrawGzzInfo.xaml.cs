@@ -1,8 +1,9 @@
-using System;
+using MyTool.Utils;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
+using static MyTool.Utils.ProfileDialogs;
 
 namespace MyTool.sub_DrawGzzInfo
 {
@@ -12,10 +13,9 @@ namespace MyTool.sub_DrawGzzInfo
     public partial class DrawGzzInfo : Window
     {
         private SQLiteDatabaseManager databaseManager;
-        private int currentProjectId;
 
         // 图块名称前缀
-        private string blockNamePrefix;
+        private string blockNamePrefix = "Gzz";
 
         public string BlockName => BlockNameTextBox.Text;
         public string BlockCenterText => BlockCenterTextTextBox.Text;
@@ -47,76 +47,28 @@ namespace MyTool.sub_DrawGzzInfo
         /// </summary>
         public List<sub_GzzJbzInfo.SlopeInfo> SlopeInfoList { get; private set; } = new List<sub_GzzJbzInfo.SlopeInfo>();
 
-        public DrawGzzInfo()
-        {
-            InitializeComponent();
-            blockNamePrefix = "Gzz";
-        }
+        public DrawGzzInfo() => InitializeComponent();
 
         public DrawGzzInfo(SQLiteDatabaseManager dbManager, int projectId) : this()
         {
             databaseManager = dbManager;
-            currentProjectId = projectId;
-            this.Loaded += (s, e) => LoadProfiles();
+            this.Loaded += (s, e) => LoadProfiles(ProfileListView, dbManager, projectId);
         }
 
         // 设置图块名称前缀
-        public void SetBlockNamePrefix(string prefix)
-        {
-            blockNamePrefix = prefix;
-        }
+        public void SetBlockNamePrefix(string prefix) => blockNamePrefix = prefix;
 
         // 设置默认的图块名称：前缀 + 选中剖面名称，未选择剖面时使用前缀 + "1"
-        public void SetDefaultBlockName()
-        {
-            ProfileInfo selectedProfile = ProfileListView.SelectedItem as ProfileInfo;
-            BlockNameTextBox.Text = blockNamePrefix + (selectedProfile != null ? selectedProfile.ProfileName : "1");
-        }
-
-        /// <summary>
-        /// 加载当前项目的剖面列表；未打开项目时列表为空，平面绘制不需要剖面
-        /// </summary>
-        private void LoadProfiles()
-        {
-            if (databaseManager == null || currentProjectId == -1)
-            {
-                return;
-            }
-            try
-            {
-                DataTable dtProfiles = databaseManager.GetProfilesByProject(currentProjectId);
-                List<ProfileInfo> profiles = new List<ProfileInfo>();
-                foreach (DataRow row in dtProfiles.Rows)
-                {
-                    profiles.Add(new ProfileInfo
-                    {
-                        ProfileId = Convert.ToInt32(row["ProfileId"]),
-                        ProfileIndex = Convert.ToInt32(row["ProfileIndex"]),
-                        ProfileName = row["ProfileName"].ToString(),
-                        WallType = row["WallType"].ToString(),
-                        FoundationDepth = row["FoundationDepth"] != DBNull.Value ? Convert.ToDouble(row["FoundationDepth"]) : 0,
-                        GroundElevation = row["GroundElevation"] != DBNull.Value ? Convert.ToDouble(row["GroundElevation"]) : 0
-                    });
-                }
-                ProfileListView.ItemsSource = profiles;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
+        public void SetDefaultBlockName() => BlockNameTextBox.Text = DefaultBlockName(blockNamePrefix, ProfileListView);
 
         /// <summary>
         /// 选择剖面：记录剖面ID，带出该剖面的标高、桩参数和放坡信息
         /// </summary>
         private void ProfileListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ProfileInfo profile = ProfileListView.SelectedItem as ProfileInfo;
-            if (profile == null)
-            {
+            if (!(ProfileListView.SelectedItem is ProfileInfo profile))
                 return;
-            }
-            try
+            Try("加载剖面信息失败", () =>
             {
                 SelectedProfileId = profile.ProfileId;
                 SlopeInfoList = new List<sub_GzzJbzInfo.SlopeInfo>();
@@ -135,68 +87,29 @@ namespace MyTool.sub_DrawGzzInfo
                     BlockCenterTextTextBox.Text = row["BlockCenterText"].ToString();
                 }
 
-                DataTable dtSlopes = databaseManager.GetSlopeInfoByProfileId(profile.ProfileId);
-                foreach (DataRow row in dtSlopes.Rows)
-                {
-                    SlopeInfoList.Add(new sub_GzzJbzInfo.SlopeInfo
-                    {
-                        SlopeHeight = Convert.ToDouble(row["SlopeHeight"]),
-                        SlopeWidth = Convert.ToDouble(row["SlopeWidth"]),
-                        PlatformWidth = Convert.ToDouble(row["PlatformWidth"])
-                    });
-                }
+                SlopeInfoList = ProfileRows.ToList<sub_GzzJbzInfo.SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
                 SlopeListView.ItemsSource = SlopeInfoList;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面信息失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
-
-        /// <summary>
-        /// 解析文本框中的数字；不是数字时提示并返回false
-        /// </summary>
-        private static bool ReadNumber(TextBox box, string label, out double value)
-        {
-            if (double.TryParse(box.Text, out value))
-            {
-                return true;
-            }
-            MessageBox.Show(label + "不是有效的数字，请检查输入！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
+            });
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(BlockName))
-            {
-                MessageBox.Show("块名不能为空！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-                BlockNameTextBox.Focus();
-                return;
-            }
-            if (!ReadNumber(PileDiameterTextBox, "桩径", out double pileDiameter)
+            if (!HasBlockName(BlockNameTextBox)
+                || !ReadNumber(PileDiameterTextBox, "桩径", out double pileDiameter)
                 || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
                 || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
                 || !ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)
                 || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
                 || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-            {
                 return;
-            }
             PileDiameter = pileDiameter;
             PileTopElevation = pileTopElevation;
             PileLengthValue = pileLength;
             FoundationDepth = foundationDepth;
 
-            this.DialogResult = true;
-            this.Close();
+            DialogResult = true;
         }
 
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            this.DialogResult = false;
-            this.Close();
-        }
+        private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }
 }

@@ -1,8 +1,9 @@
-using System;
+using MyTool.Utils;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
+using static MyTool.Utils.ProfileDialogs;
 
 namespace MyTool.sub_DrawRennetixInfo
 {
@@ -12,10 +13,9 @@ namespace MyTool.sub_DrawRennetixInfo
     public partial class DrawRennetixInfo : Window
     {
         private SQLiteDatabaseManager databaseManager;
-        private int currentProjectId;
 
         // 图块名称前缀
-        private string blockNamePrefix;
+        private string blockNamePrefix = "Rennetix";
 
         /// <summary>
         /// H型钢块名
@@ -53,65 +53,23 @@ namespace MyTool.sub_DrawRennetixInfo
         /// </summary>
         public List<SlopeInfo> SlopeInfoList { get; private set; } = new List<SlopeInfo>();
 
-        public DrawRennetixInfo()
-        {
-            InitializeComponent();
-            blockNamePrefix = "Rennetix";
-        }
+        public DrawRennetixInfo() => InitializeComponent();
 
         public DrawRennetixInfo(SQLiteDatabaseManager dbManager, int projectId) : this()
         {
             databaseManager = dbManager;
-            currentProjectId = projectId;
-            this.Loaded += (s, e) => LoadProfiles();
+            this.Loaded += (s, e) => LoadProfiles(ProfileListView, dbManager, projectId);
         }
 
         // 设置图块名称前缀
-        public void SetBlockNamePrefix(string prefix)
-        {
-            blockNamePrefix = prefix;
-        }
+        public void SetBlockNamePrefix(string prefix) => blockNamePrefix = prefix;
 
         // 设置默认的图块名称：前缀 + 选中剖面名称，未选择剖面时使用前缀 + "1"；两个U型钢块名在其后加 "_U1" / "_U2"
         public void SetDefaultBlockName()
         {
-            ProfileInfo selectedProfile = ProfileListView.SelectedItem as ProfileInfo;
-            BlockNameTextBox.Text = blockNamePrefix + (selectedProfile != null ? selectedProfile.ProfileName : "1");
+            BlockNameTextBox.Text = DefaultBlockName(blockNamePrefix, ProfileListView);
             U1BlockNameTextBox.Text = BlockNameTextBox.Text + "_U1";
             U2BlockNameTextBox.Text = BlockNameTextBox.Text + "_U2";
-        }
-
-        /// <summary>
-        /// 加载当前项目的剖面列表；未打开项目时列表为空，平面绘制不需要剖面
-        /// </summary>
-        private void LoadProfiles()
-        {
-            if (databaseManager == null || currentProjectId == -1)
-            {
-                return;
-            }
-            try
-            {
-                DataTable dtProfiles = databaseManager.GetProfilesByProject(currentProjectId);
-                List<ProfileInfo> profiles = new List<ProfileInfo>();
-                foreach (DataRow row in dtProfiles.Rows)
-                {
-                    profiles.Add(new ProfileInfo
-                    {
-                        ProfileId = Convert.ToInt32(row["ProfileId"]),
-                        ProfileIndex = Convert.ToInt32(row["ProfileIndex"]),
-                        ProfileName = row["ProfileName"].ToString(),
-                        WallType = row["WallType"].ToString(),
-                        FoundationDepth = row["FoundationDepth"] != DBNull.Value ? Convert.ToDouble(row["FoundationDepth"]) : 0,
-                        GroundElevation = row["GroundElevation"] != DBNull.Value ? Convert.ToDouble(row["GroundElevation"]) : 0
-                    });
-                }
-                ProfileListView.ItemsSource = profiles;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
         }
 
         /// <summary>
@@ -119,12 +77,9 @@ namespace MyTool.sub_DrawRennetixInfo
         /// </summary>
         private void ProfileListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            ProfileInfo profile = ProfileListView.SelectedItem as ProfileInfo;
-            if (profile == null)
-            {
+            if (!(ProfileListView.SelectedItem is ProfileInfo profile))
                 return;
-            }
-            try
+            Try("加载剖面信息失败", () =>
             {
                 SelectedProfileId = profile.ProfileId;
                 SlopeInfoList = new List<SlopeInfo>();
@@ -146,66 +101,28 @@ namespace MyTool.sub_DrawRennetixInfo
                     BlockCenterTextTextBox.Text = row["BlockCenterText"].ToString();
                 }
 
-                DataTable dtSlopes = databaseManager.GetSlopeInfoByProfileId(profile.ProfileId);
-                foreach (DataRow row in dtSlopes.Rows)
-                {
-                    SlopeInfoList.Add(new SlopeInfo
-                    {
-                        SlopeHeight = Convert.ToDouble(row["SlopeHeight"]),
-                        SlopeWidth = Convert.ToDouble(row["SlopeWidth"]),
-                        PlatformWidth = Convert.ToDouble(row["PlatformWidth"])
-                    });
-                }
+                SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
                 SlopeListView.ItemsSource = SlopeInfoList;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面信息失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
-
-        /// <summary>
-        /// 解析文本框中的数字；不是数字时提示并返回false
-        /// </summary>
-        private static bool ReadNumber(TextBox box, string label, out double value)
-        {
-            if (double.TryParse(box.Text, out value))
-            {
-                return true;
-            }
-            MessageBox.Show(label + "不是有效的数字，请检查输入！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
+            });
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(BlockName) || string.IsNullOrWhiteSpace(U1BlockName) || string.IsNullOrWhiteSpace(U2BlockName))
-            {
-                MessageBox.Show("H型钢、U1、U2块名都不能为空！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-                BlockNameTextBox.Focus();
-                return;
-            }
-            if (!ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
+            bool named = !string.IsNullOrWhiteSpace(BlockName) && !string.IsNullOrWhiteSpace(U1BlockName) && !string.IsNullOrWhiteSpace(U2BlockName);
+            if (!(named || Warn(BlockNameTextBox, "H型钢、U1、U2块名都不能为空！"))
+                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
                 || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
                 || !ReadNumber(PileSpacingTextBox, "H型钢桩间距", out double pileSpacing)
                 || !ReadNumber(UTypePileLengthTextBox, "U型钢桩间距", out double uTypePileLength)
                 || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
                 || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-            {
                 return;
-            }
             PileSpacingValue = pileSpacing;
             UTypePileLengthValue = uTypePileLength;
 
-            this.DialogResult = true;
-            this.Close();
+            DialogResult = true;
         }
 
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            this.DialogResult = false;
-            this.Close();
-        }
+        private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }
 }

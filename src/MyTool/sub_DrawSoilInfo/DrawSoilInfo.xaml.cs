@@ -1,3 +1,4 @@
+using MyTool.Utils;
 using System;
 using System.Data;
 using System.Windows;

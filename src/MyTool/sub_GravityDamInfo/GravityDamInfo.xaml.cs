@@ -1,10 +1,10 @@
 using MyTool.sub_GzzJbzInfo;
 using MyTool.Utils;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using static MyTool.Utils.ProfileDialogs;
 
 namespace MyTool.sub_GravityDamInfo
 {
@@ -14,7 +14,6 @@ namespace MyTool.sub_GravityDamInfo
     public partial class GravityDamInfo : Window
     {
         private SQLiteDatabaseManager databaseManager;
-        private int currentProjectId;
 
         public string JBBlockName { get; private set; }
         public string JBBlockCenterText { get; private set; }
@@ -36,7 +35,6 @@ namespace MyTool.sub_GravityDamInfo
         {
             InitializeComponent();
             databaseManager = dbManager;
-            currentProjectId = projectId;
         }
 
         /// <summary>
@@ -49,7 +47,7 @@ namespace MyTool.sub_GravityDamInfo
             GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
             FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
-            try
+            Try("加载剖面数据失败", () =>
             {
                 GzzJbzData data = ProfileRows.ToList<GzzJbzData>(databaseManager.GetGzzJbzDataByProfile(profile.ProfileId)).FirstOrDefault();
                 if (data != null)
@@ -62,44 +60,23 @@ namespace MyTool.sub_GravityDamInfo
                     JBPileSpacingTextBox.Text = data.JBPileSpacing.ToString();
                     PileSpacingValueTextBox.Text = data.PileSpacingValue.ToString();
                     PileTopElevationTextBox.Text = data.PileTopElevation.ToString();
-                    SelectedOptionComboBox.SelectedItem = SelectedOptionComboBox.Items.Cast<ComboBoxItem>()
-                        .FirstOrDefault(i => (string)i.Content == data.JbzKind) ?? SelectedOptionComboBox.Items[0];
+                    SelectByContent(SelectedOptionComboBox, data.JbzKind);
                 }
-                SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
-                SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
-                SlopeGrid.ItemsSource = SlopeInfoList;
-                SoilGrid.ItemsSource = SoilLayers;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
-
-        private bool ReadNumber(TextBox box, string label, out double value)
-        {
-            if (double.TryParse(box.Text, out value))
-                return true;
-            MessageBox.Show(label + "输入无效，请输入数字！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
+                SlopeGrid.ItemsSource = SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
+                SoilGrid.ItemsSource = SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
+            });
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!int.TryParse(RowofPileTextBox.Text, out int rowofPile))
-            {
-                MessageBox.Show("排数输入无效，请输入整数！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-                RowofPileTextBox.Focus();
-                return;
-            }
-            if (!ReadNumber(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
-                || !ReadNumber(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
-                || !ReadNumber(JBPileSpacingTextBox, "排间搭接", out double jbPileSpacing)
-                || !ReadNumber(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
+            if (!(int.TryParse(RowofPileTextBox.Text, out int rowofPile) || Warn(RowofPileTextBox, "排数输入无效，请输入整数！"))
+                || !ReadInput(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
+                || !ReadInput(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
+                || !ReadInput(JBPileSpacingTextBox, "排间搭接", out double jbPileSpacing)
+                || !ReadInput(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
+                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
+                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
+                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
                 return;
 
             JBBlockName = JBBlockNameTextBox.Text;
@@ -115,22 +92,11 @@ namespace MyTool.sub_GravityDamInfo
             FoundationDepth = foundationDepth;
             SoilBlockName = SoilBlockNameTextBox.Text;
 
-            try
-            {
-                // 保存修改后的基坑深度和地面标高
-                databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("保存剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
-            DialogResult = true;
+            // 保存修改后的基坑深度和地面标高
+            if (Try("保存剖面数据失败", () => databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation)))
+                DialogResult = true;
         }
 
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
-        }
+        private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }
 }

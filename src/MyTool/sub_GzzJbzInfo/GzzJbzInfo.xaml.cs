@@ -1,9 +1,9 @@
 using MyTool.Utils;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using static MyTool.Utils.ProfileDialogs;
 
 namespace MyTool.sub_GzzJbzInfo
 {
@@ -13,7 +13,6 @@ namespace MyTool.sub_GzzJbzInfo
     public partial class GzzJbzInfo : Window
     {
         private SQLiteDatabaseManager databaseManager;
-        private int currentProjectId;
 
         public string BlockName { get; private set; }
         public string BlockCenterText { get; private set; }
@@ -39,7 +38,6 @@ namespace MyTool.sub_GzzJbzInfo
         {
             InitializeComponent();
             databaseManager = dbManager;
-            currentProjectId = projectId;
         }
 
         /// <summary>
@@ -52,7 +50,7 @@ namespace MyTool.sub_GzzJbzInfo
             GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
             FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
-            try
+            Try("加载剖面数据失败", () =>
             {
                 GzzJbzData data = ProfileRows.ToList<GzzJbzData>(databaseManager.GetGzzJbzDataByProfile(profile.ProfileId)).FirstOrDefault();
                 if (data != null)
@@ -68,41 +66,25 @@ namespace MyTool.sub_GzzJbzInfo
                     JBPileDiameterTextBox.Text = data.JBPileDiameter.ToString();
                     JBPileLengthTextBox.Text = data.JBPileLength.ToString();
                     PileSpacingValueTextBox.Text = data.PileSpacingValue.ToString();
-                    SelectedOptionComboBox.SelectedItem = SelectedOptionComboBox.Items.Cast<ComboBoxItem>()
-                        .FirstOrDefault(i => (string)i.Content == data.JbzKind) ?? SelectedOptionComboBox.Items[0];
+                    SelectByContent(SelectedOptionComboBox, data.JbzKind);
                 }
-                SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
-                SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
-                SlopeGrid.ItemsSource = SlopeInfoList;
-                SoilGrid.ItemsSource = SoilLayers;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
-
-        private bool ReadNumber(TextBox box, string label, out double value)
-        {
-            if (double.TryParse(box.Text, out value))
-                return true;
-            MessageBox.Show(label + "输入无效，请输入数字！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
+                SlopeGrid.ItemsSource = SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
+                SoilGrid.ItemsSource = SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
+            });
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!ReadNumber(PileDiameterTextBox, "桩径", out double pileDiameter)
-                || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth)
-                || !ReadNumber(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
-                || !ReadNumber(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
-                || !ReadNumber(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
-                || !ReadNumber(PilePileGapTextBox, "搅拌桩与灌注桩净距", out double pilePileGap))
+            if (!ReadInput(PileDiameterTextBox, "桩径", out double pileDiameter)
+                || !ReadInput(PileLengthTextBox, "桩长", out double pileLength)
+                || !ReadInput(PileSpacingTextBox, "桩间距", out double pileSpacing)
+                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
+                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
+                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth)
+                || !ReadInput(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
+                || !ReadInput(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
+                || !ReadInput(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
+                || !ReadInput(PilePileGapTextBox, "搅拌桩与灌注桩净距", out double pilePileGap))
                 return;
 
             BlockName = BlockNameTextBox.Text;
@@ -122,22 +104,11 @@ namespace MyTool.sub_GzzJbzInfo
             PilePileGap = pilePileGap;
             SoilBlockName = SoilBlockNameTextBox.Text;
 
-            try
-            {
-                // 保存修改后的基坑深度和地面标高
-                databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("保存剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
-            DialogResult = true;
+            // 保存修改后的基坑深度和地面标高
+            if (Try("保存剖面数据失败", () => databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation)))
+                DialogResult = true;
         }
 
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
-        }
+        private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }
 }

@@ -1,10 +1,10 @@
 using MyTool.sub_GzzJbzInfo;
 using MyTool.Utils;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using static MyTool.Utils.ProfileDialogs;
 
 namespace MyTool.sub_JbzHxgInfo
 {
@@ -14,7 +14,6 @@ namespace MyTool.sub_JbzHxgInfo
     public partial class JbzHxgInfo : Window
     {
         private SQLiteDatabaseManager databaseManager;
-        private int currentProjectId;
 
         public string JBBlockName { get; private set; }
         public string JBBlockCenterText { get; private set; }
@@ -40,7 +39,6 @@ namespace MyTool.sub_JbzHxgInfo
         {
             InitializeComponent();
             databaseManager = dbManager;
-            currentProjectId = projectId;
         }
 
         /// <summary>
@@ -64,7 +62,7 @@ namespace MyTool.sub_JbzHxgInfo
             GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
             FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
-            try
+            Try("加载剖面数据失败", () =>
             {
                 GzzJbzData data = ProfileRows.ToList<GzzJbzData>(databaseManager.GetSmwDataByProfile(profile.ProfileId)).FirstOrDefault();
                 if (data != null)
@@ -79,39 +77,23 @@ namespace MyTool.sub_JbzHxgInfo
                     BlockNameTextBox.Text = data.BlockName;
                     BlockCenterTextTextBox.Text = data.BlockCenterText;
                     PileLengthTextBox.Text = data.PileLength.ToString();
-                    SelectedOptionComboBox.SelectedItem = SelectedOptionComboBox.Items.Cast<ComboBoxItem>()
-                        .FirstOrDefault(i => (string)i.Content == data.JbzKind) ?? SelectedOptionComboBox.Items[0];
+                    SelectByContent(SelectedOptionComboBox, data.JbzKind);
                 }
-                SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
-                SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
-                SlopeGrid.ItemsSource = SlopeInfoList;
-                SoilGrid.ItemsSource = SoilLayers;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
-
-        private bool ReadNumber(TextBox box, string label, out double value)
-        {
-            if (double.TryParse(box.Text, out value))
-                return true;
-            MessageBox.Show(label + "输入无效，请输入数字！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
+                SlopeGrid.ItemsSource = SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
+                SoilGrid.ItemsSource = SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
+            });
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!ReadNumber(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
-                || !ReadNumber(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
-                || !ReadNumber(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
-                || !ReadNumber(JBPileSpacingTextBox, "搅拌桩实际间距", out double jbPileSpacing)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(PileLengthTextBox, "H型钢桩长", out double pileLength)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
+            if (!ReadInput(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
+                || !ReadInput(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
+                || !ReadInput(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
+                || !ReadInput(JBPileSpacingTextBox, "搅拌桩实际间距", out double jbPileSpacing)
+                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
+                || !ReadInput(PileLengthTextBox, "H型钢桩长", out double pileLength)
+                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
+                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
                 return;
 
             JBBlockName = JBBlockNameTextBox.Text;
@@ -131,22 +113,11 @@ namespace MyTool.sub_JbzHxgInfo
             FoundationDepth = foundationDepth;
             SoilBlockName = SoilBlockNameTextBox.Text;
 
-            try
-            {
-                // 保存修改后的基坑深度和地面标高
-                databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("保存剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
-            DialogResult = true;
+            // 保存修改后的基坑深度和地面标高
+            if (Try("保存剖面数据失败", () => databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation)))
+                DialogResult = true;
         }
 
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
-        }
+        private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }
 }

@@ -2,9 +2,9 @@ using MyTool.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using static MyTool.Utils.ProfileDialogs;
 
 namespace MyTool.sub_LszInfo
 {
@@ -14,7 +14,6 @@ namespace MyTool.sub_LszInfo
     public partial class LszInfo : Window
     {
         private SQLiteDatabaseManager databaseManager;
-        private int currentProjectId;
 
         public string BlockName { get; private set; }
         public string BlockCenterText { get; private set; }
@@ -35,7 +34,6 @@ namespace MyTool.sub_LszInfo
         {
             InitializeComponent();
             databaseManager = dbManager;
-            currentProjectId = projectId;
         }
 
         /// <summary>
@@ -48,7 +46,7 @@ namespace MyTool.sub_LszInfo
             GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
             FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
-            try
+            Try("加载剖面数据失败", () =>
             {
                 DataTable dt = databaseManager.GetLszDataByProfile(profile.ProfileId);
                 if (dt.Rows.Count > 0)
@@ -62,37 +60,21 @@ namespace MyTool.sub_LszInfo
                     PileTopElevationTextBox.Text = row["PileTopElevation"].ToString();
                     DrawPileGroupCheckBox.IsChecked = row["DrawPileGroup"] != DBNull.Value && Convert.ToInt32(row["DrawPileGroup"]) != 0;
                     string pileType = row["PileType"].ToString();
-                    PileTypeComboBox.SelectedItem = PileTypeComboBox.Items.Cast<ComboBoxItem>()
-                        .FirstOrDefault(i => (string)i.Content == pileType) ?? PileTypeComboBox.Items[0];
+                    SelectByContent(PileTypeComboBox, pileType);
                 }
-                SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
-                SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
-                SlopeGrid.ItemsSource = SlopeInfoList;
-                SoilGrid.ItemsSource = SoilLayers;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
-
-        private bool ReadNumber(TextBox box, string label, out double value)
-        {
-            if (double.TryParse(box.Text, out value))
-                return true;
-            MessageBox.Show(label + "输入无效，请输入数字！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
+                SlopeGrid.ItemsSource = SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
+                SoilGrid.ItemsSource = SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
+            });
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadNumber(PileHeightTextBox, "截面高度", out double pileHeight)
-                || !ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
+            if (!ReadInput(PileLengthTextBox, "桩长", out double pileLength)
+                || !ReadInput(PileHeightTextBox, "截面高度", out double pileHeight)
+                || !ReadInput(PileSpacingTextBox, "桩间距", out double pileSpacing)
+                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
+                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
+                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
                 return;
 
             BlockName = BlockNameTextBox.Text;
@@ -107,22 +89,11 @@ namespace MyTool.sub_LszInfo
             SoilBlockName = SoilBlockNameTextBox.Text;
             DrawPileGroup = DrawPileGroupCheckBox.IsChecked == true;
 
-            try
-            {
-                // 保存修改后的基坑深度和地面标高
-                databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("保存剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
-            DialogResult = true;
+            // 保存修改后的基坑深度和地面标高
+            if (Try("保存剖面数据失败", () => databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation)))
+                DialogResult = true;
         }
 
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
-        }
+        private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }
 }

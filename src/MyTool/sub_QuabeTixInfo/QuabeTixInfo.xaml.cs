@@ -1,10 +1,9 @@
 using MyTool.Utils;
-using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using static MyTool.Utils.ProfileDialogs;
 
 namespace MyTool.sub_QuabeTixInfo
 {
@@ -14,7 +13,6 @@ namespace MyTool.sub_QuabeTixInfo
     public partial class QuabeTixInfo : Window
     {
         private SQLiteDatabaseManager databaseManager;
-        private int currentProjectId;
 
         public string BlockName { get; private set; }
         public string BlockCenterText { get; private set; }
@@ -39,7 +37,6 @@ namespace MyTool.sub_QuabeTixInfo
         {
             InitializeComponent();
             databaseManager = dbManager;
-            currentProjectId = projectId;
         }
 
         /// <summary>
@@ -52,7 +49,7 @@ namespace MyTool.sub_QuabeTixInfo
             GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
             FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
-            try
+            Try("加载剖面数据失败", () =>
             {
                 DataTable dt = databaseManager.GetProfileInfo(profile.ProfileId);
                 if (dt.Rows.Count > 0)
@@ -66,46 +63,25 @@ namespace MyTool.sub_QuabeTixInfo
                     PileTopElevationTextBox.Text = row["PileTopElevation"].ToString();
                     SteelPileHeightTextBox.Text = row["PileHeight"].ToString();
                     string pileType = row["PileType"].ToString();
-                    PileTypeComboBox.SelectedItem = PileTypeComboBox.Items.Cast<ComboBoxItem>()
-                        .FirstOrDefault(i => (string)i.Content == pileType) ?? PileTypeComboBox.Items[0];
+                    SelectByContent(PileTypeComboBox, pileType);
                 }
-                SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
-                SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
-                SlopeGrid.ItemsSource = SlopeInfoList;
-                SoilGrid.ItemsSource = SoilLayers;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
-
-        private bool ReadNumber(TextBox box, string label, out double value)
-        {
-            if (double.TryParse(box.Text, out value))
-                return true;
-            MessageBox.Show(label + "输入无效，请输入数字！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
+                SlopeGrid.ItemsSource = SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
+                SoilGrid.ItemsSource = SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
+            });
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!int.TryParse(SteelPileCountTextBox.Text, out int steelPileCount))
-            {
-                MessageBox.Show("钢板桩数量输入无效，请输入整数！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-                SteelPileCountTextBox.Focus();
-                return;
-            }
-            if (!ReadNumber(SteelPileDiameterTextBox, "钢管直径", out double steelPileDiameter)
-                || !ReadNumber(PileLengthTextBox, "钢管桩长", out double pileLength)
-                || !ReadNumber(PileSpacingTextBox, "钢管桩间距", out double pileSpacing)
-                || !ReadNumber(PileLapLengthTextBox, "钢管桩搭接长度", out double pileLapLength)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(SteelPileLengthTextBox, "钢板桩长", out double steelPileLength)
-                || !ReadNumber(SteelPileHeightTextBox, "钢板桩截面高度", out double steelPileHeight)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
+            if (!(int.TryParse(SteelPileCountTextBox.Text, out int steelPileCount) || Warn(SteelPileCountTextBox, "钢板桩数量输入无效，请输入整数！"))
+                || !ReadInput(SteelPileDiameterTextBox, "钢管直径", out double steelPileDiameter)
+                || !ReadInput(PileLengthTextBox, "钢管桩长", out double pileLength)
+                || !ReadInput(PileSpacingTextBox, "钢管桩间距", out double pileSpacing)
+                || !ReadInput(PileLapLengthTextBox, "钢管桩搭接长度", out double pileLapLength)
+                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
+                || !ReadInput(SteelPileLengthTextBox, "钢板桩长", out double steelPileLength)
+                || !ReadInput(SteelPileHeightTextBox, "钢板桩截面高度", out double steelPileHeight)
+                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
+                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
                 return;
 
             BlockName = BlockNameTextBox.Text;
@@ -124,22 +100,11 @@ namespace MyTool.sub_QuabeTixInfo
             FoundationDepth = foundationDepth;
             SoilBlockName = SoilBlockNameTextBox.Text;
 
-            try
-            {
-                // 保存修改后的基坑深度和地面标高
-                databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("保存剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
-            DialogResult = true;
+            // 保存修改后的基坑深度和地面标高
+            if (Try("保存剖面数据失败", () => databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation)))
+                DialogResult = true;
         }
 
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
-        }
+        private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }
 }

@@ -1,9 +1,9 @@
 using MyTool.Utils;
-using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows;
 using System.Windows.Controls;
+using static MyTool.Utils.ProfileDialogs;
 
 namespace MyTool.sub_RennetixInfo
 {
@@ -13,7 +13,6 @@ namespace MyTool.sub_RennetixInfo
     public partial class RennetixInfo : Window
     {
         private SQLiteDatabaseManager databaseManager;
-        private int currentProjectId;
 
         public string HBlockName { get; private set; }
         public string U1BlockName { get; private set; }
@@ -37,7 +36,6 @@ namespace MyTool.sub_RennetixInfo
         {
             InitializeComponent();
             databaseManager = dbManager;
-            currentProjectId = projectId;
         }
 
         /// <summary>
@@ -50,7 +48,7 @@ namespace MyTool.sub_RennetixInfo
             GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
             FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
-            try
+            Try("加载剖面数据失败", () =>
             {
                 DataTable dt = databaseManager.GetRennetixDataByProfile(profile.ProfileId);
                 if (dt.Rows.Count > 0)
@@ -68,34 +66,19 @@ namespace MyTool.sub_RennetixInfo
                     UTypePileLengthTextBox.Text = row["UTypePileLength"].ToString();
                     PileSpacingTextBox.Text = row["PileSpacing"].ToString();
                 }
-                SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
-                SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
-                SlopeGrid.ItemsSource = SlopeInfoList;
-                SoilGrid.ItemsSource = SoilLayers;
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("加载剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-        }
-
-        private bool ReadNumber(TextBox box, string label, out double value)
-        {
-            if (double.TryParse(box.Text, out value))
-                return true;
-            MessageBox.Show(label + "输入无效，请输入数字！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
+                SlopeGrid.ItemsSource = SlopeInfoList = ProfileRows.ToList<SlopeInfo>(databaseManager.GetSlopeInfoByProfileId(profile.ProfileId));
+                SoilGrid.ItemsSource = SoilLayers = ProfileRows.ToList<SoilLayer>(databaseManager.GetSoilLayersByProfileId(profile.ProfileId));
+            });
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(PileLengthTextBox, "H型钢桩长", out double pileLength)
-                || !ReadNumber(UTypePileLengthTextBox, "U型板桩桩长", out double uTypePileLength)
-                || !ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
+            if (!ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
+                || !ReadInput(PileLengthTextBox, "H型钢桩长", out double pileLength)
+                || !ReadInput(UTypePileLengthTextBox, "U型板桩桩长", out double uTypePileLength)
+                || !ReadInput(PileSpacingTextBox, "桩间距", out double pileSpacing)
+                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
+                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
                 return;
 
             HBlockName = HBlockNameTextBox.Text;
@@ -113,25 +96,17 @@ namespace MyTool.sub_RennetixInfo
             FoundationDepth = foundationDepth;
             SoilBlockName = SoilBlockNameTextBox.Text;
 
-            try
+            // 保存修改后的HUW工法参数、基坑深度和地面标高
+            if (Try("保存剖面数据失败", () =>
             {
-                // 保存修改后的HUW工法参数、基坑深度和地面标高
                 databaseManager.UpdateRennetixParams(SelectedProfileId, PileTopElevation, PileLength,
                     HTypeText, UType1Text, UType2Text, PileSpacing, UTypePileLength,
                     HBlockName, BlockCenterText, U1BlockName, U2BlockName);
                 databaseManager.UpdateProfileElevationInfo(SelectedProfileId, foundationDepth, groundElevation);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("保存剖面数据失败: " + ex.Message, "错误", MessageBoxButton.OK, MessageBoxImage.Error);
-                return;
-            }
-            DialogResult = true;
+            }))
+                DialogResult = true;
         }
 
-        private void CancelButton_Click(object sender, RoutedEventArgs e)
-        {
-            DialogResult = false;
-        }
+        private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }
 }
