@@ -232,10 +232,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Add(SymbolTableRecord record)
         {
             if (Database == null) throw new Runtime.Exception("eNoDatabase");
-            if (Has(record.Name)) throw new Runtime.Exception("eDuplicateRecordName");
+            // an unnamed block becomes an anonymous block "*U<n>"
+            bool anonymous = this is BlockTable && string.IsNullOrEmpty(record.Name);
+            if (!anonymous && Has(record.Name)) throw new Runtime.Exception("eDuplicateRecordName");
             var id = Database.Register(record);
+            if (anonymous) record.Name = "*U" + id.Handle;
             record.OwnerId = ObjectId;
             records.Add(id);
+            (record as BlockTableRecord)?.AppendPending();
             return id;
         }
 
@@ -311,13 +315,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsLayout => Name == ModelSpace || Name == PaperSpace;
         public bool HasAttributeDefinitions => Entities.OfType<AttributeDefinition>().Any();
 
+        private List<Entity> pending = new List<Entity>();
+
+        /// <summary>Adds the entity to this block; a block not yet in a database keeps it until it is added.</summary>
         public ObjectId AppendEntity(Entity entity)
         {
-            if (Database == null) throw new Runtime.Exception("eNoDatabase");
+            if (Database == null) { pending.Add(entity); return ObjectId.Null; }
             var id = Database.Register(entity);
             entity.OwnerId = ObjectId;
             entities.Add(id);
             return id;
+        }
+
+        internal void AppendPending()
+        {
+            var list = pending;
+            pending = new List<Entity>();
+            foreach (var e in list) AppendEntity(e);
         }
 
         internal IEnumerable<Entity> Entities => entities.Select(i => (Entity)i.Target).ToList();
