@@ -4,6 +4,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Windows;
 using WpfApp=Autodesk.AutoCAD.ApplicationServices;
+using DocumentLock = Autodesk.AutoCAD.ApplicationServices.DocumentLock;
 
 using MyTool.CADMainView;
 

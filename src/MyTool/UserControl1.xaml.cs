@@ -17,6 +17,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Internal;
 using Autodesk.AutoCAD.Runtime;
+using Exception = System.Exception;
 using MyTool.sub_DrawGzzInfo;
 using System.Runtime.InteropServices;
 using MyTool.CADMainView;

@@ -25,4 +25,17 @@ namespace Autodesk.AutoCAD.Windows
     {
         public System.IntPtr Handle { get; internal set; }
     }
+
+    /// <summary>A dockable palette window; here it only keeps its tabs. Nothing draws on a screen.</summary>
+    public class PaletteSet
+    {
+        private readonly System.Collections.Generic.List<System.Windows.Media.Visual> visuals = new System.Collections.Generic.List<System.Windows.Media.Visual>();
+
+        public PaletteSet(string name) { Name = name; }
+
+        public string Name { get; }
+        public bool Visible { get; set; }
+
+        public void AddVisual(string name, System.Windows.Media.Visual control) => visuals.Add(control);
+    }
 }

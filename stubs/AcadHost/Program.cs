@@ -1,0 +1,42 @@
+// Host example, a stand-in for AutoCAD's part: it loads MyTool.dll and runs one of its commands, found by its
+// [CommandMethod] name, on the AutoCAD stand-in's active document. Nothing else of AutoCAD is imitated here.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.AutoCAD.Runtime;
+
+namespace AcadHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string commandName = args.Length > 0 ? args[0] : "MYTOOL";
+            string pluginPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MyTool.dll");
+            try
+            {
+                Assembly plugin = Assembly.LoadFrom(pluginPath);
+                MethodInfo command = plugin.GetTypes()
+                    .SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static))
+                    .FirstOrDefault(m => string.Equals(m.GetCustomAttribute<CommandMethodAttribute>()?.GlobalName, commandName, StringComparison.OrdinalIgnoreCase));
+                if (command == null)
+                {
+                    Console.Error.WriteLine($"Unknown command: {commandName}");
+                    return 2;
+                }
+
+                Console.WriteLine($"Command: {commandName}");
+                object owner = command.IsStatic ? null : Activator.CreateInstance(command.DeclaringType);
+                command.Invoke(owner, null);
+                return 0;
+            }
+            catch (System.Exception ex)
+            {
+                System.Exception cause = ex is TargetInvocationException && ex.InnerException != null ? ex.InnerException : ex;
+                Console.Error.WriteLine($"{commandName} failed: {cause.GetType().Name}: {cause.Message}");
+                return 1;
+            }
+        }
+    }
+}
