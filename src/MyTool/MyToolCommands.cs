@@ -15,6 +15,7 @@ namespace MyTool
         {
             if (paletteSet == null)
             {
+                HandyControlInitializer.Initialize();
                 paletteSet = new PaletteSet("MyTool");
                 paletteSet.AddVisual("工具", new UserControl1());
             }

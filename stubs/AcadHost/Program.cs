@@ -10,6 +10,19 @@ namespace AcadHost
 {
     public static class Program
     {
+        // What cannot be read here (WPF types under Mono) has no methods and no command name.
+        private static MethodInfo[] MethodsOf(Type type)
+        {
+            try { return type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static | BindingFlags.DeclaredOnly); }
+            catch (System.Exception) { return new MethodInfo[0]; }
+        }
+
+        private static string CommandNameOf(MethodInfo method)
+        {
+            try { return method.GetCustomAttribute<CommandMethodAttribute>()?.GlobalName; }
+            catch (System.Exception) { return null; }
+        }
+
         public static int Main(string[] args)
         {
             string commandName = args.Length > 0 ? args[0] : "MYTOOL";
@@ -17,9 +30,12 @@ namespace AcadHost
             try
             {
                 Assembly plugin = Assembly.LoadFrom(pluginPath);
-                MethodInfo command = plugin.GetTypes()
-                    .SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static))
-                    .FirstOrDefault(m => string.Equals(m.GetCustomAttribute<CommandMethodAttribute>()?.GlobalName, commandName, StringComparison.OrdinalIgnoreCase));
+                Type[] types;
+                try { types = plugin.GetTypes(); }
+                catch (ReflectionTypeLoadException ex) { types = ex.Types.Where(t => t != null).ToArray(); } // WPF types fail to load under Mono
+                MethodInfo command = types
+                    .SelectMany(MethodsOf)
+                    .FirstOrDefault(m => string.Equals(CommandNameOf(m), commandName, StringComparison.OrdinalIgnoreCase));
                 if (command == null)
                 {
                     Console.Error.WriteLine($"Unknown command: {commandName}");
