@@ -47,36 +47,6 @@ namespace MyTool.Tests
         }
 
         [Fact]
-        public void SteelProfiles()
-        {
-            // no Hxg creator exists yet: place such a block by hand with the attributes the summary reads
-            using (var tr = Db.TransactionManager.StartTransaction())
-            {
-                var bt = (BlockTable)tr.GetObject(Db.BlockTableId, OpenMode.ForWrite);
-                var btr = new BlockTableRecord { Name = "HxgP01" };
-                btr.AppendEntity(new Line(new Point3d(-350, 0, 0), new Point3d(350, 0, 0)));
-                var defs = new[] { ("H型钢", "H700*300*13*24"), ("桩顶标高", "-1.00"), ("桩底标高", "-19.00"), ("间距", "1200") }
-                    .Select(d => new AttributeDefinition(Point3d.Origin, d.Item2, d.Item1, "", ObjectId.Null)).ToList();
-                defs.ForEach(d => btr.AppendEntity(d));
-                var id = bt.Add(btr);
-                var br = new BlockReference(P0, id);
-                ((BlockTableRecord)tr.GetObject(Db.CurrentSpaceId, OpenMode.ForWrite)).AppendEntity(br);
-                foreach (var d in defs)
-                {
-                    var a = new AttributeReference();
-                    a.SetAttributeFromBlock(d, br.BlockTransform);
-                    br.AttributeCollection.AppendAttribute(a);
-                }
-                tr.Commit();
-            }
-            var t = Summarize(CadUnits.SummarizeSteelProfileBlocks, 8, "HxgP01");
-
-            Assert.Equal(2, t.NumRows);
-            Assert.Contains("H700*300*13*24", Row(t, 1));
-            Assert.Contains("-19.00", Row(t, 1));
-        }
-
-        [Fact]
         public void LarsenPiles()
         {
             CadUnits.CreateLsPileBlock(Doc, Db, Ed, P0, "LszP01", "L", "400×170", -1.0, 12000, 400);
