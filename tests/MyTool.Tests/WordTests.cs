@@ -7,6 +7,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Validation;
 using MyTool.MergeText.FileProcessing;
+using MyTool.sub_启明星信息导入;
 using Xunit;
 using W = DocumentFormat.OpenXml.Wordprocessing;
 
@@ -100,6 +101,25 @@ namespace MyTool.Tests
             Assert.Equal(FileType.Unknown, service.IdentifyFileType(Docx("c.docx", m => new[] { P("普通文档") })));
             Assert.Equal(FileType.Unknown, service.IdentifyFileType(doc));
             Assert.False(service.ImportFile(doc).Success);
+        }
+
+        // The 启明星 import (AddProfileInformation) reads its labelled values with these rules.
+        [Fact]
+        public void ReportLabelsGiveTheirValues()
+        {
+            double depth = -1;
+            string unit = "";
+            ParagraphParser.ExtractNumberWithUnitFromParagraph("基坑设计深度：12.5m", "基坑设计深度", ref depth, ref unit);
+            Assert.Equal((12.5, "m"), (depth, unit));
+
+            // a label inside a longer word, or no number right after the label, leaves the values as they were
+            ParagraphParser.ExtractNumberWithUnitFromParagraph("设计地面标高：3", "地面标高", ref depth, ref unit);
+            ParagraphParser.ExtractNumberWithUnitFromParagraph("地面标高 约3m", "地面标高", ref depth, ref unit);
+            Assert.Equal((12.5, "m"), (depth, unit));
+
+            string wallType = "";
+            ParagraphParser.ExtractTextFromParagraph("挡墙类型: 排桩;", "挡墙类型:", ref wallType);
+            Assert.Equal("排桩", wallType);
         }
     }
 }
