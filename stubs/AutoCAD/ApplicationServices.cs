@@ -29,7 +29,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Database Database { get; }
         public Editor Editor { get; }
         public Windows.Window Window { get; } = new Windows.Window();
-        public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
         internal int LockCount { get; set; }
         public bool IsLocked => LockCount > 0;
 

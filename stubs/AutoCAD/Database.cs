@@ -18,7 +18,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public long Handle { get; }
         public static ObjectId Null => default;
         public bool IsNull => Target == null;
-        public bool IsValid => Target != null;
         public bool IsErased => Target != null && Target.IsErased;
         public Database Database => Target?.Database;
         public Type ObjectClass => Target?.GetType();
@@ -51,7 +50,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database { get; internal set; }
         public bool IsErased { get; private set; }
         public bool IsWriteEnabled { get; internal set; } = true;
-        public bool IsNewObject => ObjectId.IsNull;
 
         public void UpgradeOpen() { IsWriteEnabled = true; }
         public void DowngradeOpen() { IsWriteEnabled = false; }
@@ -153,7 +151,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { this.db = db; }
 
         public Transaction TopTransaction => open.Count > 0 ? open.Peek() : null;
-        public int NumberOfActiveTransactions => open.Count;
 
         public Transaction StartTransaction()
         {
@@ -277,18 +274,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public sealed class LayerTableRecord : SymbolTableRecord
     {
         public Colors.Color Color { get; set; } = Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, 7);
-        public ObjectId LinetypeObjectId { get; set; }
-        public bool IsOff { get; set; }
-        public bool IsFrozen { get; set; }
         public bool IsLocked { get; set; }
     }
 
     public sealed class TextStyleTableRecord : SymbolTableRecord
     {
         public string FileName { get; set; } = "txt";
-        public string BigFontFileName { get; set; } = "";
-        public double TextSize { get; set; }
-        public double XScale { get; set; } = 1;
     }
 
     public sealed class LinetypeTableRecord : SymbolTableRecord
@@ -311,9 +302,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly List<ObjectId> entities = new List<ObjectId>();
 
         public Geometry.Point3d Origin { get; set; }
-        public string Comments { get; set; } = "";
-        public bool IsLayout => Name == ModelSpace || Name == PaperSpace;
-        public bool HasAttributeDefinitions => Entities.OfType<AttributeDefinition>().Any();
 
         private List<Entity> pending = new List<Entity>();
 

@@ -27,7 +27,6 @@ namespace Autodesk.AutoCAD.EditorInput
         protected PromptOptions(string message) { Message = message; }
         public string Message { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
-        public bool AppendKeywordsToMessage { get; set; } = true;
     }
 
     public abstract class PromptEditorOptions : PromptOptions
@@ -62,14 +61,11 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public PromptPointOptions(string message) : base(message) { }
         public bool AllowNone { get; set; }
-        public bool UseBasePoint { get; set; }
-        public Point3d BasePoint { get; set; }
     }
 
     public class PromptStringOptions : PromptEditorOptions
     {
         public PromptStringOptions(string message) : base(message) { }
-        public bool AllowSpaces { get; set; }
         public string DefaultValue { get; set; } = "";
     }
 
@@ -92,8 +88,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptSelectionOptions
     {
         public string MessageForAdding { get; set; } = "";
-        public string MessageForRemoval { get; set; } = "";
-        public bool SingleOnly { get; set; }
     }
 
     public class PromptResult
@@ -125,7 +119,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         internal PromptEntityResult(PromptStatus s, ObjectId id) : base(s) { ObjectId = id; }
         public ObjectId ObjectId { get; }
-        public Point3d PickedPoint { get; internal set; }
     }
 
     public class SelectedObject
@@ -140,7 +133,6 @@ namespace Autodesk.AutoCAD.EditorInput
         internal SelectionSet(IEnumerable<ObjectId> ids) { items = ids.Select(i => new SelectedObject(i)).ToList(); }
         public int Count => items.Count;
         public SelectedObject this[int index] => items[index];
-        public ObjectId[] GetObjectIds() => items.Select(i => i.ObjectId).ToArray();
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -272,7 +264,5 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptSelectionResult GetSelection() => GetSelection(new PromptSelectionOptions());
 
-        public void Regen() { }
-        public void UpdateScreen() { }
     }
 }

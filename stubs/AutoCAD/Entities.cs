@@ -91,7 +91,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Line() { }
         public Line(Point3d start, Point3d end) { StartPoint = start; EndPoint = end; }
         public double Length => StartPoint.DistanceTo(EndPoint);
-        public Vector3d Delta => EndPoint - StartPoint;
         public double Angle => AngleOf(EndPoint - StartPoint);
         internal override void Transform(Matrix3d m) { StartPoint = StartPoint.TransformBy(m); EndPoint = EndPoint.TransformBy(m); }
         internal override IEnumerable<Point3d> ExtentPoints() => new[] { StartPoint, EndPoint };
@@ -164,12 +163,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) =>
             vertices.Insert(index, (pt, bulge, startWidth, endWidth));
-        public void RemoveVertexAt(int index) => vertices.RemoveAt(index);
         public Point2d GetPoint2dAt(int index) => vertices[index].pt;
         public Point3d GetPoint3dAt(int index) => new Point3d(vertices[index].pt.X, vertices[index].pt.Y, Elevation);
-        public double GetBulgeAt(int index) => vertices[index].bulge;
-        public void SetPointAt(int index, Point2d pt) { var v = vertices[index]; vertices[index] = (pt, v.bulge, v.sw, v.ew); }
-        public void SetBulgeAt(int index, double bulge) { var v = vertices[index]; vertices[index] = (v.pt, bulge, v.sw, v.ew); }
         public override Point3d StartPoint { get => GetPoint3dAt(0); set { } }
         public override Point3d EndPoint { get => GetPoint3dAt(Closed ? 0 : vertices.Count - 1); set { } }
 
@@ -256,7 +251,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Height { get; set; } = 2.5;
         public double WidthFactor { get; set; } = 1.0;
         public double Rotation { get; set; }
-        public double Oblique { get; set; }
         public string TextString { get; set; } = "";
         public ObjectId TextStyleId { get; set; }
         public TextHorizontalMode HorizontalMode { get; set; }
@@ -325,7 +319,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Invisible { get; set; }
         public bool Preset { get; set; }
         public bool Verifiable { get; set; }
-        public bool LockPositionInBlock { get; set; }
     }
 
     /// <summary>Attribute value carried by a block reference.</summary>
@@ -386,8 +379,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public ObjectId BlockTableRecord { get; set; }
         public string Name => (BlockTableRecord.Target as BlockTableRecord)?.Name ?? "";
-        public bool IsDynamicBlock => false;
-        public ObjectId DynamicBlockTableRecord => BlockTableRecord;
         public AttributeCollection AttributeCollection => attributes ?? (attributes = new AttributeCollection(this));
 
         /// <summary>Block coordinates → drawing: scale, then rotate about Z, then move to Position.</summary>
@@ -495,14 +486,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double ArrowSize { get; set; } = 4;
         public double DoglegLength { get; set; } = 8;
         public double LandingGap { get; set; } = 2;
-        public Point3d TextLocation { get => MText?.Location ?? Point3d.Origin; set { if (MText != null) MText.Location = value; } }
 
         public int AddLeader() { leaders.Add(leaders.Count); return leaders.Count - 1; }
         public int AddLeaderLine(int leaderIndex) { lines.Add(new List<Point3d>()); return lines.Count - 1; }
         public void AddFirstVertex(int lineIndex, Point3d point) => lines[lineIndex].Insert(0, point);
         public void AddLastVertex(int lineIndex, Point3d point) => lines[lineIndex].Add(point);
-        public int LeaderLineCount => lines.Count;
-        public IList<Point3d> GetVertices(int lineIndex) => lines[lineIndex].AsReadOnly();
 
         public override object Clone()
         {
@@ -534,8 +522,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public HatchPatternType PatternType { get; private set; }
         public string PatternName { get; private set; } = "";
         public double PatternScale { get; set; } = 1;
-        public double PatternAngle { get; set; }
-        public bool Associative { get; set; }
         public int NumberOfLoops { get; private set; }
         public bool Evaluated { get; private set; }
 
@@ -574,7 +560,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Dimexe { get; set; } = 1.25;
         public double Dimexo { get; set; } = 0.625;
         public double Dimtxt { get; set; } = 2.5;
-        public double Dimscale { get; set; } = 1;
         public abstract double Measurement { get; }
     }
 

@@ -28,12 +28,8 @@ namespace Autodesk.AutoCAD.Geometry
         public static bool operator !=(Point3d a, Point3d b) => !a.Equals(b);
 
         public Point3d Add(Vector3d v) => this + v;
-        public Point3d Subtract(Vector3d v) => this - v;
-        public Vector3d GetVectorTo(Point3d p) => p - this;
         public double DistanceTo(Point3d p) => (p - this).Length;
-        public bool IsEqualTo(Point3d p) => DistanceTo(p) < 1e-10;
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
-        public Point2d Convert2d() => new Point2d(X, Y);
 
         public bool Equals(Point3d p) => X == p.X && Y == p.Y && Z == p.Z;
         public override bool Equals(object obj) => obj is Point3d p && Equals(p);
@@ -57,8 +53,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
         public Vector3d Negate() => -this;
         public Vector3d TransformBy(Matrix3d m) => m.Apply(this);
-        /// <summary>Angle between the two vectors, 0..π.</summary>
-        public double GetAngleTo(Vector3d v) => Math.Acos(Math.Max(-1, Math.Min(1, GetNormal().DotProduct(v.GetNormal()))));
 
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
@@ -119,7 +113,6 @@ namespace Autodesk.AutoCAD.Geometry
         private Matrix3d(double[] values) { m = values; }
         private double this[int r, int c] => m == null ? (r == c ? 1 : 0) : m[r * 4 + c];
 
-        public static Matrix3d Identity => new Matrix3d(null);
 
         public static Matrix3d Displacement(Vector3d v) =>
             new Matrix3d(new double[] { 1, 0, 0, v.X, 0, 1, 0, v.Y, 0, 0, 1, v.Z, 0, 0, 0, 1 });
@@ -179,8 +172,6 @@ namespace Autodesk.AutoCAD.Geometry
             return new Matrix3d(r);
         }
 
-        public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
-        public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
 
         /// <summary>Determinant of the linear part (negative for a mirroring).</summary>
         public double Determinant =>

@@ -81,7 +81,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double Height => rowHeights.Sum();
         public double Width => columnWidths.Sum();
-        public double RowHeight(int row) => rowHeights[row];
         public double ColumnWidth(int column) => columnWidths[column];
 
         public void SetRowHeight(double height) { for (int i = 0; i < rowHeights.Count; i++) rowHeights[i] = height; }
