@@ -29,6 +29,8 @@ namespace DaltaTo
             // The list shows only the filtered view; _allFiles keeps the master order, and that
             // order is what gets merged.
             lstFiles.ItemsSource = _filteredFiles;
+            // 集合与列表就绪后再选中默认顺序，SelectionChanged 才能排序
+            cmbSort.SelectedIndex = 0;
             _importService = new FileImportService();
             _logger = Logger.Instance;
             InitializeFileTypeStatus();

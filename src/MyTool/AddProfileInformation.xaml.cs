@@ -707,15 +707,13 @@ namespace MyTool
                     // 各类支撑的具体参数
                     List<ConcreteSupportParams> concreteParamsList = new List<ConcreteSupportParams>();
                     List<CircularSteelSupportParams> steelParamsList = new List<CircularSteelSupportParams>();
-                    // The concrete and steel parameter lists are returned alongside the basic
-                    // support rows and are matched to them by position below.
+                    // 砼与钢支撑参数列表各自按该类支撑的先后顺序排列，下面按类型分别计数取用
                     int supporting = ParagraphParser.ReadFromWordGetSupportInf(selectedFile, tempSupportingList, concreteParamsList, steelParamsList);
 
                     // 将普通支撑信息转换为扩展支撑信息并添加到集合中
                     SupportDataList.Clear();
-                    // Parameters are taken from the same index i in the type-specific list. The i
-                    // < Count checks only stop an out-of-range read; they do not check that entry
-                    // i belongs to this row.
+                    int concreteIndex = 0;
+                    int steelIndex = 0;
                     for (int i = 0; i < tempSupportingList.Count; i++)
                     {
                         var supportInfo = tempSupportingList[i];
@@ -730,16 +728,16 @@ namespace MyTool
                         };
 
                         // 根据支撑类型设置额外的属性
-                        if (supportInfo.SupportType == "混凝土" && i < concreteParamsList.Count)
+                        if (supportInfo.SupportType == "混凝土" && concreteIndex < concreteParamsList.Count)
                         {
-                            var concreteParams = concreteParamsList[i];
+                            var concreteParams = concreteParamsList[concreteIndex++];
                             extendedInfo.ConcreteGrade = concreteParams.ConcreteGrade;
                             extendedInfo.SectionHeight = concreteParams.Height;
                             extendedInfo.SectionWidth = concreteParams.Width;
                         }
-                        else if (supportInfo.SupportType == "钢支撑" && i < steelParamsList.Count)
+                        else if (supportInfo.SupportType == "钢支撑" && steelIndex < steelParamsList.Count)
                         {
-                            var steelParams = steelParamsList[i];
+                            var steelParams = steelParamsList[steelIndex++];
                             extendedInfo.SteelDiameter = steelParams.Diameter;
                             extendedInfo.SteelWallThickness = steelParams.WallThickness;
                             extendedInfo.Count = steelParams.Count;

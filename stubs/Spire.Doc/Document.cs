@@ -173,7 +173,9 @@ namespace Spire.Doc
             W.Style style = from.Elements<W.Style>().FirstOrDefault(s => s.StyleId == styleId);
             if (style == null)
                 return;
-            part.Styles.Append(style.CloneNode(true));
+            var copy = (W.Style)style.CloneNode(true);
+            Import(copy, source);
+            part.Styles.Append(copy);
             CopyStyle(source, style.BasedOn?.Val?.Value);
             CopyStyle(source, style.LinkedStyle?.Val?.Value);
         }
@@ -198,8 +200,9 @@ namespace Spire.Doc
             var newNum = (W.NumberingInstance)num.CloneNode(true);
             newNum.NumberID = mapped;
             newNum.AbstractNumId = new W.AbstractNumId { Val = absId };
-            to.AddChild(newAbs);
-            to.AddChild(newNum);
+            // Every abstractNum goes before the first num; AddChild would replace the one already there.
+            to.InsertBefore(newAbs, to.GetFirstChild<W.NumberingInstance>());
+            to.Append(newNum);
             return _numMap[(source, numId)] = mapped;
         }
 

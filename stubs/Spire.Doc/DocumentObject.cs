@@ -31,6 +31,16 @@ namespace Spire.Doc
         /// <summary>A deep copy; it keeps referring to this document's parts until it is added elsewhere.</summary>
         public DocumentObject Clone() => Wrap(Element.CloneNode(true), Owner);
 
+        /// <summary>The text an element inside a run stands for: a tab as '\t', a line break (w:br that is not a page or column break, w:cr) as '\n'.</summary>
+        internal static string TextOf(OpenXmlElement e)
+        {
+            if (e is W.Text t) return t.Text;
+            if (e is W.TabChar) return "\t";
+            if (e is W.CarriageReturn) return "\n";
+            if (e is W.Break br && br.Type?.Value != W.BreakValues.Page && br.Type?.Value != W.BreakValues.Column) return "\n";
+            return "";
+        }
+
         internal static DocumentObject Wrap(OpenXmlElement element, Document owner)
         {
             switch (element)

@@ -19,7 +19,7 @@ namespace Spire.Doc.Fields
 
         public string Text
         {
-            get => string.Concat(Run.Elements().Select(e => e is W.Text t ? t.Text : e is W.TabChar ? "\t" : ""));
+            get => string.Concat(Run.Elements().Select(TextOf));
             set
             {
                 Run.RemoveAllChildren<W.Text>();

@@ -33,7 +33,7 @@ namespace Spire.Doc.Documents
 
         internal W.ParagraphProperties Props => P.ParagraphProperties ?? (P.ParagraphProperties = new W.ParagraphProperties());
 
-        public string Text => string.Concat(P.Descendants().Select(e => e is W.Text t ? t.Text : e is W.TabChar ? "\t" : ""));
+        public string Text => string.Concat(P.Descendants().Select(TextOf));
 
         /// <summary>Runs, pictures and breaks; runs inside hyperlinks, fields and the like are listed in their place.</summary>
         public DocumentObjectCollection ChildObjects => new DocumentObjectCollection(Owner, Children(P).Select(e => Wrap(e, Owner)), P);

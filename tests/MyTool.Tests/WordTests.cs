@@ -89,6 +89,45 @@ namespace MyTool.Tests
             }
         }
 
+        // A 理正 report with one numbered item and one heading numbered through its style, both on its list 1.
+        private string NumberedReport(string name, W.NumberFormatValues format) => Docx(name, m =>
+        {
+            m.AddNewPart<NumberingDefinitionsPart>().Numbering = new W.Numbering(
+                new W.AbstractNum(new W.Level(new W.NumberingFormat { Val = format }) { LevelIndex = 0 }) { AbstractNumberId = 0 },
+                new W.NumberingInstance(new W.AbstractNumId { Val = 0 }) { NumberID = 1 });
+            m.AddNewPart<StyleDefinitionsPart>().Styles = new W.Styles(new W.Style(new W.StyleParagraphProperties(
+                new W.NumberingProperties(new W.NumberingId { Val = 1 }))) { Type = W.StyleValues.Paragraph, StyleId = "H" + name });
+            return Cover("理正 深基坑", 11).Concat(new[]
+            {
+                new W.Paragraph(new W.ParagraphProperties(new W.NumberingProperties(new W.NumberingLevelReference { Val = 0 }, new W.NumberingId { Val = 1 })), new W.Run(new W.Text("项"))),
+                new W.Paragraph(new W.ParagraphProperties(new W.ParagraphStyleId { Val = "H" + name }), new W.Run(new W.Text("标题"))),
+            });
+        });
+
+        [Fact]
+        public void MergeKeepsEachReportsNumbering()
+        {
+            string output = Path.Combine(_dir, "out.docx");
+            WordMergeService.MergeAndFormatFiles(new[] { NumberedReport("a", W.NumberFormatValues.Decimal), NumberedReport("b", W.NumberFormatValues.UpperLetter) },
+                new[] { "A-A", "B-B" }, new[] { FileType.Milevel, FileType.Milevel }, output);
+
+            using (var doc = WordprocessingDocument.Open(output, false))
+            {
+                Assert.Empty(new OpenXmlValidator().Validate(doc));
+                W.Numbering numbering = doc.MainDocumentPart.NumberingDefinitionsPart.Numbering;
+                // Single fails for a numId or abstractNumId that is not defined.
+                W.NumberFormatValues FormatOf(W.NumberingId id)
+                {
+                    W.NumberingInstance num = numbering.Elements<W.NumberingInstance>().Single(n => n.NumberID.Value == id.Val.Value);
+                    return numbering.Elements<W.AbstractNum>().Single(a => a.AbstractNumberId.Value == num.AbstractNumId.Val.Value)
+                        .Descendants<W.NumberingFormat>().Single().Val.Value;
+                }
+                var expected = new[] { W.NumberFormatValues.Decimal, W.NumberFormatValues.UpperLetter };
+                Assert.Equal(expected, doc.MainDocumentPart.Document.Body.Descendants<W.NumberingId>().Select(FormatOf));
+                Assert.Equal(expected, doc.MainDocumentPart.StyleDefinitionsPart.Styles.Descendants<W.NumberingId>().Select(FormatOf));
+            }
+        }
+
         [Fact]
         public void ImportRecognisesReportType()
         {
@@ -120,6 +159,23 @@ namespace MyTool.Tests
             string wallType = "";
             ParagraphParser.ExtractTextFromParagraph("挡墙类型: 排桩;", "挡墙类型:", ref wallType);
             Assert.Equal("排桩", wallType);
+        }
+
+        // AddProfileInformation reads each paragraph's Text; two labels on two lines of one paragraph keep their own values.
+        [Fact]
+        public void LabelsOnTwoLinesGiveTheirOwnValues()
+        {
+            string path = Docx("two.docx", m => new[] { new W.Paragraph(new W.Run(new W.Text("挡墙类型: 灌注桩"), new W.Break(), new W.Text("桩长: 18.00m"))) });
+            var doc = new Spire.Doc.Document();
+            doc.LoadFromFile(path);
+            string text = ((Spire.Doc.Documents.Paragraph)doc.Sections[0].Body.ChildObjects[0]).Text;
+
+            string wallType = "";
+            double length = 0;
+            string unit = "";
+            ParagraphParser.ExtractTextFromParagraph(text, "挡墙类型:", ref wallType);
+            ParagraphParser.ExtractNumberWithUnitFromParagraph(text, "桩长: ", ref length, ref unit);
+            Assert.Equal(("灌注桩", 18.0, "m"), (wallType, length, unit));
         }
     }
 }
