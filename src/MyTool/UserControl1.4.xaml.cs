@@ -99,9 +99,9 @@ namespace MyTool
                     double firstPileY = pileY;
                     Point3d pileInsertPoint1 = new Point3d(firstPileX, firstPileY, 0);
 
-                    // 先创建块定义
+                    // 先创建块定义（块的桩长以米计，pileLength 为毫米）
                     CADMainView.CadUnits.CreateZKZPileBlock(doc, db, ed, pileInsertPoint1, blockName, pileDiameter, centerText, pileTopElevation,
-                                                           pileLength, pileSpacing);
+                                                           pileLength / 1000.0, pileSpacing);
 
                     // CreateZKZPileBlock is expected to add the definition and place the first
                     // pile itself; the loop below starts at 1 for that reason. If the definition

@@ -13,13 +13,13 @@ namespace MyTool
     public partial class UserControl1
     {
         /// <summary>
-        /// H型钢宽度（mm）：型号文字"高*宽*腹板厚*翼缘厚"的第一项，如 "700*300*13*24" 为 700；
-        /// 无法识别时按 CreateRENNETIXPileBlock 绘制的 700 型截面取 700
+        /// H型钢宽度（mm）：按 CadUnits.ParseHSteelModel 读型号"高*宽*腹板厚*翼缘厚"（可带 H/HW 前缀，分隔符 * 或 ×）的第一项，
+        /// 如 "H500×300×11×18" 为 500；无法识别时按 CreateRENNETIXPileBlock 绘制的 700 型截面取 700
         /// </summary>
         private static double ParseHSteelWidth(string hType)
         {
-            string first = (hType ?? "").Split('*').First().Trim();
-            return double.TryParse(first, out double width) && width > 0 ? width : 700;
+            double[] size = CadUnits.ParseHSteelModel(hType);
+            return size != null ? size[0] : 700;
         }
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace MyTool
         }
 
         /// <summary>
-        /// 型钢水泥土搅拌墙剖面：搅拌桩剖面块与插在其中的H型钢剖面块同点插入（桩顶），
-        /// 再画标高、支撑、放坡和土层
+        /// 型钢水泥土搅拌墙剖面：搅拌桩剖面块自地面线向下（同 PerformGzzJbzDrawing），桩底画标高；
+        /// 插在其中的H型钢剖面块插在桩顶；再画标高、支撑、放坡和土层
         /// </summary>
         private void PerformJbzHxgDrawing(sub_JbzHxgInfo.JbzHxgInfo window)
         {
@@ -75,8 +75,25 @@ namespace MyTool
 
                 Point3d insertPoint = CadUnits.GetInsertPoint(ed, "请点击要插入块的位置");
 
-                CadUnits.CreateJBZSecPileBlock(ed, db, jbBlockName, insertPoint, window.JBBlockCenterText,
+                double groundLineY = insertPoint.Y + (groundElevation - pileTopElevation) * 1000.0;
+                CadUnits.CreateJBZSecPileBlock(ed, db, jbBlockName, new Point3d(insertPoint.X, groundLineY, insertPoint.Z), window.JBBlockCenterText,
                     pileTopElevation, jbPileLength, jbPileDiameter);
+
+                // 搅拌桩底标高：自搅拌桩左边线向左1500的直线，左端画标高（同 PerformGzzJbzDrawing）
+                double jbLeftX = insertPoint.X - jbPileDiameter / 2.0;
+                Point3d jbBottomStart = new Point3d(jbLeftX - 1500.0, groundLineY - jbPileLength, insertPoint.Z);
+                using (Transaction trans = db.TransactionManager.StartTransaction())
+                {
+                    BlockTable bt = trans.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
+                    BlockTableRecord btr = trans.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+                    Line line = new Line(jbBottomStart, new Point3d(jbLeftX, jbBottomStart.Y, insertPoint.Z));
+                    line.Layer = "0";
+                    btr.AppendEntity(line);
+                    trans.AddNewlyCreatedDBObject(line, true);
+                    trans.Commit();
+                }
+                CadUnits.CreateElevation(doc, db, ed, jbBottomStart, (pileTopElevation - jbPileLength / 1000.0).ToString("F2"));
+
                 // 型号 "700*300*13*24" 的剖面按 "700" 型绘制（与平面大样取法相同）
                 double steelWidth = ParseHSteelWidth(window.SteelModel);
                 CadUnits.CreateHxgSecPileBlock(doc, db, ed, hxgBlockName, steelWidth.ToString(), pileLength, pileTopElevation, insertPoint);
@@ -98,9 +115,9 @@ namespace MyTool
                         DrawJBPileDimension = true,
                         JBPileDiameter = jbPileDiameter,
                         JBPileLength = jbPileLength,
-                        JBLeftEdge = leftX,
-                        JBRightEdge = rightX,
-                        ActualPileRightEdge = rightX
+                        JBLeftEdge = jbLeftX,
+                        JBRightEdge = insertPoint.X + jbPileDiameter / 2.0,
+                        ActualPileRightEdge = insertPoint.X + steelWidth / 2.0
                     },
                     leftX, rightX, window.SelectedProfileId,
                     window.SlopeInfoList?.Select(s => new CadUnits.SlopeData { SlopeHeight = s.SlopeHeight * 1000.0, SlopeWidth = s.SlopeWidth * 1000.0, PlatformWidth = s.PlatformWidth * 1000.0 }).ToList(),
@@ -204,11 +221,11 @@ namespace MyTool
 
                 Point3d insertPoint = CadUnits.GetInsertPoint(ed, "请点击要插入块的位置");
 
-                // 块内按型号文字的第一项取截面宽度，与 ParseHSteelWidth 相同
-                CadUnits.CreatRENNETIXSecPileBlock(doc, db, ed, blockName, hType, pileLength, pileTopElevation, insertPoint,
+                // 块与其周围的线和标注用同一个由 ParseHSteelWidth 读出的截面宽度
+                double steelWidth = ParseHSteelWidth(hType);
+                CadUnits.CreatRENNETIXSecPileBlock(doc, db, ed, blockName, steelWidth.ToString(), pileLength, pileTopElevation, insertPoint,
                     window.UType1Text, window.UType2Text, window.UTypePileLength);
 
-                double steelWidth = ParseHSteelWidth(hType);
                 double leftX = insertPoint.X - steelWidth / 2.0;
                 double rightX = insertPoint.X + steelWidth / 2.0;
                 DrawSectionSurroundings(doc, ed, blockName,

@@ -130,6 +130,43 @@ namespace MyTool.Tests
                 Model.OfType<RotatedDimension>().Select(d => System.Math.Round(d.Measurement, 6)));
         }
 
+        // A block's outline in the drawing: its bottom left, bottom right and top left corners.
+        private (Point3d, Point3d, Point3d) Corners(string block)
+        {
+            var r = Ref(block);
+            var x = Content(r).OfType<Polyline>().Single().GeometricExtents;
+            double left = r.Position.X + x.MinPoint.X, right = r.Position.X + x.MaxPoint.X;
+            double bottom = r.Position.Y + x.MinPoint.Y, top = r.Position.Y + x.MaxPoint.Y;
+            return (new Point3d(left, bottom, 0), new Point3d(right, bottom, 0), new Point3d(left, top, 0));
+        }
+
+        [Fact]
+        public void SmwSectionDimensionsLieOnTheMixingPileAndOnTheSteel()
+        {
+            // as PerformJbzHxgDrawing draws it: the 850 mixing pile hangs 12 m from the ground line (1.5 m above
+            // the pile top), the 700 steel 15 m from the pile top
+            CadUnits.CreateJBZSecPileBlock(doc.Editor, Db, "JbzS", new Point3d(P0.X, P0.Y + 1500, 0), "J", -1.5, 12000, 850);
+            CadUnits.CreateHxgSecPileBlock(doc, Db, doc.Editor, "HxgS", "700", 15000, -1.5, P0);
+            var p = Elevations(5);
+            p.Diameter = 850;
+            p.PileLength = 15000;
+            p.ActualPileDiameter = 700;
+            p.DrawJBPileDimension = true;
+            p.JBPileDiameter = 850;
+            p.JBPileLength = 12000;
+            p.JBLeftEdge = P0.X - 425;
+            p.JBRightEdge = P0.X + 425;
+            p.ActualPileRightEdge = P0.X + 350;
+            Assert.True(CadUnits.DrawElevationLinesAndSymbolsModular(p));
+
+            var (steelLeft, steelRight, _) = Corners("HxgS");
+            var (jbLeft, jbRight, jbTop) = Corners("JbzS");
+            var dimensions = Model.OfType<RotatedDimension>().Select(d => (d.XLine1Point, d.XLine2Point)).ToList();
+            Assert.Contains((steelLeft, steelRight), dimensions); // the steel's width at its bottom
+            Assert.Contains((jbLeft, jbRight), dimensions);       // the mixing pile's width at its bottom
+            Assert.Contains((jbTop, jbLeft), dimensions);         // the mixing pile's length down its left side
+        }
+
         [Fact]
         public void ElevationsWithoutPitOrGroundLineLeaveThoseOut_AndNoParametersDrawNothing()
         {

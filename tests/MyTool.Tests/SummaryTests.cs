@@ -58,8 +58,9 @@ namespace MyTool.Tests
         [Fact]
         public void PcPiles()
         {
-            CadUnits.CreatePCPileBlock(Doc, Db, Ed, P0, "PC01", "P", "750", -1.0, 15000, 1200, 800);
-            var t = Summarize(CadUnits.SummarizePCPileBlocks, 8, "PC01");
+            // named as the PC plan button names its blocks
+            CadUnits.CreatePCPileBlock(Doc, Db, Ed, P0, "QuabeTixP01", "P", "750", -1.0, 15000, 1200, 800);
+            var t = Summarize(CadUnits.SummarizePCPileBlocks, 8, "QuabeTixP01");
 
             Assert.Equal(new[] { "-1.00", "-16.00", "15.00", "1200", "1" }, Row(t, 1).Skip(3));
         }

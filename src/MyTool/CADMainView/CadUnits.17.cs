@@ -110,15 +110,16 @@ namespace MyTool.CADMainView
 
                         string blockName = acBlkRef.Name;
                         
-                        // 检查块名是否以PC开头
-                        if (!blockName.StartsWith("PC", StringComparison.OrdinalIgnoreCase))
+                        // 检查块名是否以PC或PC桩平面绘制的默认前缀QuabeTixP开头
+                        if (!blockName.StartsWith("PC", StringComparison.OrdinalIgnoreCase) &&
+                            !blockName.StartsWith("QuabeTixP", StringComparison.OrdinalIgnoreCase))
                         {
                             ed.WriteMessage($"\n跳过非PC工法桩块: {blockName}");
                             continue;
                         }
 
-                        // This counts only references whose names start with "PC", ignoring case;
-                        // all other references were skipped above.
+                        // This counts only references whose names start with "PC" or "QuabeTixP",
+                        // ignoring case; all other references were skipped above.
                         pcBlockCount++;
                         
                         // 统计块名出现次数

@@ -281,7 +281,7 @@ namespace MyTool.CADMainView
         /// <summary>
         /// 解析H型钢规格 h*b*tw*tf（可带前缀 H/HW，分隔符 * 或 ×），四个正数，否则返回 null
         /// </summary>
-        private static double[] ParseHSteelModel(string model)
+        internal static double[] ParseHSteelModel(string model)
         {
             string[] parts = (model ?? "").Trim().TrimStart('H', 'W', 'h', 'w').Split('*', '×');
             if (parts.Length != 4)
