@@ -7,37 +7,23 @@ using System.Windows.Controls.Primitives;
 namespace MyTool.Utils
 {
     /// <summary>
-    /// 剖面编辑窗口和绘制信息窗口共用的输入检查、剖面列表加载和出错提示
+    /// 剖面编辑窗口和绘制信息窗口共用的数字读取、剖面列表加载和出错提示
     /// </summary>
     public static class ProfileDialogs
     {
         /// <summary>
-        /// 提示并把焦点放回输入框，总是返回false
-        /// </summary>
-        public static bool Warn(Control box, string message)
-        {
-            MessageBox.Show(message, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-            box.Focus();
-            return false;
-        }
-
-        /// <summary>
-        /// 绘制窗口：解析文本框中的数字；不是数字时提示并返回false
+        /// 剖面编辑窗口：解析文本框中的数字；不是数字时提示、把焦点放回输入框并返回false
         /// </summary>
         public static bool ReadNumber(TextBox box, string label, out double value)
-            => double.TryParse(box.Text, out value) || Warn(box, label + "不是有效的数字，请检查输入！");
-
-        /// <summary>
-        /// 剖面编辑窗口：解析文本框中的数字；不是数字时提示并返回false
-        /// </summary>
-        public static bool ReadInput(TextBox box, string label, out double value)
-            => double.TryParse(box.Text, out value) || Warn(box, label + "输入无效，请输入数字！");
-
-        /// <summary>
-        /// 块名不能为空
-        /// </summary>
-        public static bool HasBlockName(TextBox box)
-            => !string.IsNullOrWhiteSpace(box.Text) || Warn(box, "块名不能为空！");
+        {
+            if (!double.TryParse(box.Text, out value))
+            {
+                MessageBox.Show(label + "输入无效，请输入数字！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                box.Focus();
+                return false;
+            }
+            return true;
+        }
 
         /// <summary>
         /// 选中内容为content的下拉项，没有时选第一项

@@ -36,11 +36,11 @@ namespace MyTool.sub_DrawHxgInfo
         /// </summary>
         public string GroundElevationLevel => GroundElevationTextBox.Text;
 
-        // 以下数值在点击绘制时解析，解析失败不会关闭窗口
-        public double PileDiameter { get; private set; }
-        public double PileTopElevation { get; private set; }
-        public double PileLengthValue { get; private set; }
-        public double FoundationDepth { get; private set; }
+        // 以下数值同 DrawQLWLInfo 的 Width、Height：无法解析时为0，由调用方检查
+        public double PileDiameter => double.TryParse(PileDiameterTextBox.Text, out double value) ? value : 0;
+        public double PileTopElevation => double.TryParse(PileTopElevationTextBox.Text, out double value) ? value : 0;
+        public double PileLengthValue => double.TryParse(PileLengthTextBox.Text, out double value) ? value : 0;
+        public double FoundationDepth => double.TryParse(FoundationDepthTextBox.Text, out double value) ? value : 0;
 
         /// <summary>
         /// 选中的剖面ID，-1表示未选择剖面
@@ -88,7 +88,6 @@ namespace MyTool.sub_DrawHxgInfo
                     PileTopElevationTextBox.Text = row["PileTopElevation"].ToString();
                     PileLengthTextBox.Text = row["PileLength"].ToString();
                     PileDiameterTextBox.Text = row["PileDiameter"].ToString();
-                    RowofPileTextBox.Text = row["RowofPile"].ToString();
                     BlockCenterTextTextBox.Text = row["BlockCenterText"].ToString();
                 }
 
@@ -97,23 +96,8 @@ namespace MyTool.sub_DrawHxgInfo
             });
         }
 
-        private void OkButton_Click(object sender, RoutedEventArgs e)
-        {
-            if (!HasBlockName(BlockNameTextBox)
-                || !ReadNumber(PileDiameterTextBox, "桩径", out double pileDiameter)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadNumber(RowofPileTextBox, "排数", out double rowofPile)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-                return;
-            PileDiameter = pileDiameter;
-            PileTopElevation = pileTopElevation;
-            PileLengthValue = pileLength;
-            FoundationDepth = foundationDepth;
-
-            DialogResult = true;
-        }
+        // 同 DrawQLWLInfo：按输入的内容关闭
+        private void OkButton_Click(object sender, RoutedEventArgs e) => DialogResult = true;
 
         private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }

@@ -25,13 +25,13 @@ namespace MyTool.sub_DrawJbzInfo
         /// </summary>
         public string GroundElevationLevel => GroundElevationTextBox.Text;
 
-        // 以下数值在点击绘制时解析，解析失败不会关闭窗口
-        public double PileDiameter { get; private set; }
-        public double PileTopElevation { get; private set; }
-        public double PileLengthValue { get; private set; }
-        public double PileSpacingValue { get; private set; }
-        public double WeakHardeningDepth { get; private set; }
-        public double FoundationDepth { get; private set; }
+        // 以下数值同 DrawQLWLInfo 的 Width、Height：无法解析时为0，由调用方检查
+        public double PileDiameter => double.TryParse(PileDiameterTextBox.Text, out double value) ? value : 0;
+        public double PileTopElevation => double.TryParse(PileTopElevationTextBox.Text, out double value) ? value : 0;
+        public double PileLengthValue => double.TryParse(PileLengthTextBox.Text, out double value) ? value : 0;
+        public double PileSpacingValue => double.TryParse(PileSpacingTextBox.Text, out double value) ? value : 0;
+        public double WeakHardeningDepth => double.TryParse(WeakHardeningDepthTextBox.Text, out double value) ? value : 0;
+        public double FoundationDepth => double.TryParse(FoundationDepthTextBox.Text, out double value) ? value : 0;
 
         /// <summary>
         /// 选中的剖面ID，-1表示未选择剖面
@@ -79,7 +79,6 @@ namespace MyTool.sub_DrawJbzInfo
                     PileTopElevationTextBox.Text = row["PileTopElevation"].ToString();
                     PileLengthTextBox.Text = row["JBPileLength"].ToString();
                     PileDiameterTextBox.Text = row["JBPileDiameter"].ToString();
-                    PileSpacingTextBox.Text = row["JBPileSpacing"].ToString();
                     WeakHardeningDepthTextBox.Text = row["WeakHardeningDepth"].ToString();
                     BlockCenterTextTextBox.Text = row["JBBlockCenterText"].ToString();
                 }
@@ -89,26 +88,8 @@ namespace MyTool.sub_DrawJbzInfo
             });
         }
 
-        private void OkButton_Click(object sender, RoutedEventArgs e)
-        {
-            if (!HasBlockName(BlockNameTextBox)
-                || !ReadNumber(PileDiameterTextBox, "桩径", out double pileDiameter)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadNumber(WeakHardeningDepthTextBox, "弱加固深度", out double weakHardeningDepth)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-                return;
-            PileDiameter = pileDiameter;
-            PileTopElevation = pileTopElevation;
-            PileLengthValue = pileLength;
-            PileSpacingValue = pileSpacing;
-            WeakHardeningDepth = weakHardeningDepth;
-            FoundationDepth = foundationDepth;
-
-            DialogResult = true;
-        }
+        // 同 DrawQLWLInfo：按输入的内容关闭
+        private void OkButton_Click(object sender, RoutedEventArgs e) => DialogResult = true;
 
         private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }

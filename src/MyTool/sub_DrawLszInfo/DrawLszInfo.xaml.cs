@@ -32,10 +32,10 @@ namespace MyTool.sub_DrawLszInfo
         public string GroundElevation => GroundElevationTextBox.Text;
         public string FoundationDepth => FoundationDepthTextBox.Text;
 
-        // 以下数值在点击绘制时解析，解析失败不会关闭窗口
-        public double PileTopElevation { get; private set; }
-        public double PileLengthValue { get; private set; }
-        public double PileHeightValue { get; private set; }
+        // 以下数值同 DrawQLWLInfo 的 Width、Height：无法解析时为0，由调用方检查
+        public double PileTopElevation => double.TryParse(PileTopElevationTextBox.Text, out double value) ? value : 0;
+        public double PileLengthValue => double.TryParse(PileLengthTextBox.Text, out double value) ? value : 0;
+        public double PileHeightValue => double.TryParse(PileHeightTextBox.Text, out double value) ? value : 0;
 
         /// <summary>
         /// 选中的剖面ID，-1表示未选择剖面
@@ -101,22 +101,8 @@ namespace MyTool.sub_DrawLszInfo
             });
         }
 
-        private void OkButton_Click(object sender, RoutedEventArgs e)
-        {
-            if (!HasBlockName(BlockNameTextBox)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadNumber(PileHeightTextBox, "钢板桩截面高度", out double pileHeight)
-                || !ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-                return;
-            PileTopElevation = pileTopElevation;
-            PileLengthValue = pileLength;
-            PileHeightValue = pileHeight;
-
-            DialogResult = true;
-        }
+        // 同 DrawQLWLInfo：按输入的内容关闭
+        private void OkButton_Click(object sender, RoutedEventArgs e) => DialogResult = true;
 
         private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }

@@ -30,15 +30,15 @@ namespace MyTool.sub_DrawQuabeTixInfo
         public string GroundElevation => GroundElevationTextBox.Text;
         public string FoundationDepth => FoundationDepthTextBox.Text;
 
-        // 以下数值在点击绘制时解析，解析失败不会关闭窗口
-        public double PileTopElevation { get; private set; }
-        public double PileLengthValue { get; private set; }
-        public double SteelPileDiameterValue { get; private set; }
-        public double PileLapLengthValue { get; private set; }
-        public double PileSpacingValue { get; private set; }
-        public double SteelPileLengthValue { get; private set; }
-        public double SteelPileHeightValue { get; private set; }
-        public int SteelPileCountValue { get; private set; }
+        // 以下数值同 DrawQLWLInfo 的 Width、Height：无法解析时为0，由调用方检查
+        public double PileTopElevation => double.TryParse(PileTopElevationTextBox.Text, out double value) ? value : 0;
+        public double PileLengthValue => double.TryParse(PileLengthTextBox.Text, out double value) ? value : 0;
+        public double SteelPileDiameterValue => double.TryParse(SteelPileDiameterTextBox.Text, out double value) ? value : 0;
+        public double PileLapLengthValue => double.TryParse(PileLapLengthTextBox.Text, out double value) ? value : 0;
+        public double PileSpacingValue => double.TryParse(PileSpacingTextBox.Text, out double value) ? value : 0;
+        public double SteelPileLengthValue => double.TryParse(SteelPileLengthTextBox.Text, out double value) ? value : 0;
+        public double SteelPileHeightValue => double.TryParse(SteelPileHeightTextBox.Text, out double value) ? value : 0;
+        public int SteelPileCountValue => int.TryParse(SteelPileCountTextBox.Text, out int value) ? value : 0;
 
         /// <summary>
         /// 选中的剖面ID，-1表示未选择剖面
@@ -88,31 +88,8 @@ namespace MyTool.sub_DrawQuabeTixInfo
             });
         }
 
-        private void OkButton_Click(object sender, RoutedEventArgs e)
-        {
-            if (!HasBlockName(BlockNameTextBox)
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadNumber(SteelPileDiameterTextBox, "钢管直径", out double steelPileDiameter)
-                || !ReadNumber(PileLapLengthTextBox, "钢管桩搭接长度", out double pileLapLength)
-                || !ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadNumber(SteelPileLengthTextBox, "钢板桩长度", out double steelPileLength)
-                || !ReadNumber(SteelPileHeightTextBox, "钢板桩截面高度", out double steelPileHeight)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth)
-                || !(int.TryParse(SteelPileCountTextBox.Text, out int steelPileCount) || Warn(SteelPileCountTextBox, "钢板桩根数不是有效的整数，请检查输入！")))
-                return;
-            PileTopElevation = pileTopElevation;
-            PileLengthValue = pileLength;
-            SteelPileDiameterValue = steelPileDiameter;
-            PileLapLengthValue = pileLapLength;
-            PileSpacingValue = pileSpacing;
-            SteelPileLengthValue = steelPileLength;
-            SteelPileHeightValue = steelPileHeight;
-            SteelPileCountValue = steelPileCount;
-
-            DialogResult = true;
-        }
+        // 同 DrawQLWLInfo：按输入的内容关闭
+        private void OkButton_Click(object sender, RoutedEventArgs e) => DialogResult = true;
 
         private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }

@@ -39,9 +39,9 @@ namespace MyTool.sub_DrawRennetixInfo
         public string GroundElevation => GroundElevationTextBox.Text;
         public string FoundationDepth => FoundationDepthTextBox.Text;
 
-        // 以下数值在点击绘制时解析，解析失败不会关闭窗口
-        public double PileSpacingValue { get; private set; }
-        public double UTypePileLengthValue { get; private set; }
+        // 以下数值同 DrawQLWLInfo 的 Width、Height：无法解析时为0，由调用方检查
+        public double PileSpacingValue => double.TryParse(PileSpacingTextBox.Text, out double value) ? value : 0;
+        public double UTypePileLengthValue => double.TryParse(UTypePileLengthTextBox.Text, out double value) ? value : 0;
 
         /// <summary>
         /// 选中的剖面ID，-1表示未选择剖面
@@ -95,9 +95,13 @@ namespace MyTool.sub_DrawRennetixInfo
                     PileLengthTextBox.Text = row["PileLength"].ToString();
                     PileSpacingTextBox.Text = row["PileSpacing"].ToString();
                     UTypePileLengthTextBox.Text = row["UTypePileLength"].ToString();
-                    HTypeComboBox.Text = row["HTypeText"].ToString();
-                    UType1ComboBox.Text = row["UType1Text"].ToString();
-                    UType2ComboBox.Text = row["UType2Text"].ToString();
+                    // 'H型钢'、'U型桩' 只是列的默认值（RennetixInfo 未保存过该剖面），此时保留下拉框的型号
+                    if (row["HTypeText"].ToString() != "H型钢")
+                        HTypeComboBox.Text = row["HTypeText"].ToString();
+                    if (row["UType1Text"].ToString() != "U型桩")
+                        UType1ComboBox.Text = row["UType1Text"].ToString();
+                    if (row["UType2Text"].ToString() != "U型桩")
+                        UType2ComboBox.Text = row["UType2Text"].ToString();
                     BlockCenterTextTextBox.Text = row["BlockCenterText"].ToString();
                 }
 
@@ -106,22 +110,8 @@ namespace MyTool.sub_DrawRennetixInfo
             });
         }
 
-        private void OkButton_Click(object sender, RoutedEventArgs e)
-        {
-            bool named = !string.IsNullOrWhiteSpace(BlockName) && !string.IsNullOrWhiteSpace(U1BlockName) && !string.IsNullOrWhiteSpace(U2BlockName);
-            if (!(named || Warn(BlockNameTextBox, "H型钢、U1、U2块名都不能为空！"))
-                || !ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadNumber(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadNumber(PileSpacingTextBox, "H型钢桩间距", out double pileSpacing)
-                || !ReadNumber(UTypePileLengthTextBox, "U型钢桩间距", out double uTypePileLength)
-                || !ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-                return;
-            PileSpacingValue = pileSpacing;
-            UTypePileLengthValue = uTypePileLength;
-
-            DialogResult = true;
-        }
+        // 同 DrawQLWLInfo：按输入的内容关闭
+        private void OkButton_Click(object sender, RoutedEventArgs e) => DialogResult = true;
 
         private void CancelButton_Click(object sender, RoutedEventArgs e) => DialogResult = false;
     }

@@ -44,14 +44,14 @@ namespace MyTool.sub_GravityDamInfo
         {
             SelectedProfileId = profile.ProfileId;
             Title = (profile.DrawingType == "Plan" ? "重力式水泥土墙平面大样 - " : "重力式水泥土墙剖面 - ") + profile.ProfileName;
-            GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
-            FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
             Try("加载剖面数据失败", () =>
             {
                 GzzJbzData data = ProfileRows.ToList<GzzJbzData>(databaseManager.GetGzzJbzDataByProfile(profile.ProfileId)).FirstOrDefault();
                 if (data != null)
                 {
+                    GroundElevationTextBox.Text = data.GroundElevation.ToString("F3");
+                    FoundationDepthTextBox.Text = data.FoundationDepth.ToString();
                     JBBlockNameTextBox.Text = data.JBBlockName;
                     JBBlockCenterTextTextBox.Text = data.JBBlockCenterText;
                     RowofPileTextBox.Text = data.RowofPile.ToString();
@@ -69,15 +69,19 @@ namespace MyTool.sub_GravityDamInfo
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!(int.TryParse(RowofPileTextBox.Text, out int rowofPile) || Warn(RowofPileTextBox, "排数输入无效，请输入整数！"))
-                || !ReadInput(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
-                || !ReadInput(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
-                || !ReadInput(JBPileSpacingTextBox, "排间搭接", out double jbPileSpacing)
-                || !ReadInput(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
-                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
+            if (!int.TryParse(RowofPileTextBox.Text, out int rowofPile))
+            {
+                MessageBox.Show("排数输入无效，请输入整数！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                RowofPileTextBox.Focus();
                 return;
+            }
+            if (!ReadNumber(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)) return;
+            if (!ReadNumber(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)) return;
+            if (!ReadNumber(JBPileSpacingTextBox, "排间搭接", out double jbPileSpacing)) return;
+            if (!ReadNumber(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)) return;
+            if (!ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)) return;
+            if (!ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)) return;
+            if (!ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth)) return;
 
             JBBlockName = JBBlockNameTextBox.Text;
             JBBlockCenterText = JBBlockCenterTextTextBox.Text;

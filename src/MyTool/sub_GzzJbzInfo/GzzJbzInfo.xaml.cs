@@ -47,14 +47,14 @@ namespace MyTool.sub_GzzJbzInfo
         {
             SelectedProfileId = profile.ProfileId;
             Title = (profile.DrawingType == "Plan" ? "灌注桩平面大样 - " : "灌注桩剖面 - ") + profile.ProfileName;
-            GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
-            FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
             Try("加载剖面数据失败", () =>
             {
                 GzzJbzData data = ProfileRows.ToList<GzzJbzData>(databaseManager.GetGzzJbzDataByProfile(profile.ProfileId)).FirstOrDefault();
                 if (data != null)
                 {
+                    GroundElevationTextBox.Text = data.GroundElevation.ToString("F3");
+                    FoundationDepthTextBox.Text = data.FoundationDepth.ToString();
                     BlockNameTextBox.Text = data.BlockName;
                     BlockCenterTextTextBox.Text = data.BlockCenterText;
                     PileDiameterTextBox.Text = data.PileDiameter.ToString();
@@ -75,17 +75,16 @@ namespace MyTool.sub_GzzJbzInfo
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!ReadInput(PileDiameterTextBox, "桩径", out double pileDiameter)
-                || !ReadInput(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadInput(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth)
-                || !ReadInput(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
-                || !ReadInput(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
-                || !ReadInput(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
-                || !ReadInput(PilePileGapTextBox, "搅拌桩与灌注桩净距", out double pilePileGap))
-                return;
+            if (!ReadNumber(PileDiameterTextBox, "桩径", out double pileDiameter)) return;
+            if (!ReadNumber(PileLengthTextBox, "桩长", out double pileLength)) return;
+            if (!ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)) return;
+            if (!ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)) return;
+            if (!ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)) return;
+            if (!ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth)) return;
+            if (!ReadNumber(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)) return;
+            if (!ReadNumber(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)) return;
+            if (!ReadNumber(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)) return;
+            if (!ReadNumber(PilePileGapTextBox, "搅拌桩与灌注桩净距", out double pilePileGap)) return;
 
             BlockName = BlockNameTextBox.Text;
             BlockCenterText = BlockCenterTextTextBox.Text;

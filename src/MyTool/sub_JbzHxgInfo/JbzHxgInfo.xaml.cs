@@ -59,14 +59,14 @@ namespace MyTool.sub_JbzHxgInfo
         {
             SelectedProfileId = profile.ProfileId;
             Title = (profile.DrawingType == "Plan" ? "SMW工法平面大样 - " : "型钢水泥土搅拌墙剖面 - ") + profile.ProfileName;
-            GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
-            FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
             Try("加载剖面数据失败", () =>
             {
                 GzzJbzData data = ProfileRows.ToList<GzzJbzData>(databaseManager.GetSmwDataByProfile(profile.ProfileId)).FirstOrDefault();
                 if (data != null)
                 {
+                    GroundElevationTextBox.Text = data.GroundElevation.ToString("F3");
+                    FoundationDepthTextBox.Text = data.FoundationDepth.ToString();
                     JBBlockNameTextBox.Text = data.JBBlockName;
                     JBBlockCenterTextTextBox.Text = data.JBBlockCenterText;
                     JBPileDiameterTextBox.Text = data.JBPileDiameter.ToString();
@@ -86,15 +86,14 @@ namespace MyTool.sub_JbzHxgInfo
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!ReadInput(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)
-                || !ReadInput(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)
-                || !ReadInput(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)
-                || !ReadInput(JBPileSpacingTextBox, "搅拌桩实际间距", out double jbPileSpacing)
-                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadInput(PileLengthTextBox, "H型钢桩长", out double pileLength)
-                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-                return;
+            if (!ReadNumber(JBPileDiameterTextBox, "搅拌桩径", out double jbPileDiameter)) return;
+            if (!ReadNumber(JBPileLengthTextBox, "搅拌桩长", out double jbPileLength)) return;
+            if (!ReadNumber(PileSpacingValueTextBox, "搅拌桩间距", out double pileSpacingValue)) return;
+            if (!ReadNumber(JBPileSpacingTextBox, "搅拌桩实际间距", out double jbPileSpacing)) return;
+            if (!ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)) return;
+            if (!ReadNumber(PileLengthTextBox, "H型钢桩长", out double pileLength)) return;
+            if (!ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)) return;
+            if (!ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth)) return;
 
             JBBlockName = JBBlockNameTextBox.Text;
             JBBlockCenterText = JBBlockCenterTextTextBox.Text;

@@ -43,8 +43,6 @@ namespace MyTool.sub_LszInfo
         {
             SelectedProfileId = profile.ProfileId;
             Title = (profile.DrawingType == "Plan" ? "钢板桩平面大样 - " : "钢板桩剖面 - ") + profile.ProfileName;
-            GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
-            FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
             Try("加载剖面数据失败", () =>
             {
@@ -52,6 +50,8 @@ namespace MyTool.sub_LszInfo
                 if (dt.Rows.Count > 0)
                 {
                     DataRow row = dt.Rows[0];
+                    GroundElevationTextBox.Text = $"{row["GroundElevation"]:F3}";
+                    FoundationDepthTextBox.Text = row["FoundationDepth"].ToString();
                     BlockNameTextBox.Text = row["BlockName"].ToString();
                     BlockCenterTextTextBox.Text = row["BlockCenterText"].ToString();
                     PileLengthTextBox.Text = row["PileLength"].ToString();
@@ -69,13 +69,12 @@ namespace MyTool.sub_LszInfo
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!ReadInput(PileLengthTextBox, "桩长", out double pileLength)
-                || !ReadInput(PileHeightTextBox, "截面高度", out double pileHeight)
-                || !ReadInput(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-                return;
+            if (!ReadNumber(PileLengthTextBox, "桩长", out double pileLength)) return;
+            if (!ReadNumber(PileHeightTextBox, "截面高度", out double pileHeight)) return;
+            if (!ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)) return;
+            if (!ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)) return;
+            if (!ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)) return;
+            if (!ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth)) return;
 
             BlockName = BlockNameTextBox.Text;
             BlockCenterText = BlockCenterTextTextBox.Text;

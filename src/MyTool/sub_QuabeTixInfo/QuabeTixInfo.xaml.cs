@@ -46,8 +46,6 @@ namespace MyTool.sub_QuabeTixInfo
         {
             SelectedProfileId = profile.ProfileId;
             Title = (profile.DrawingType == "Plan" ? "PLC/P-C工法平面大样 - " : "PLC/P-C工法剖面 - ") + profile.ProfileName;
-            GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
-            FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
             Try("加载剖面数据失败", () =>
             {
@@ -55,6 +53,8 @@ namespace MyTool.sub_QuabeTixInfo
                 if (dt.Rows.Count > 0)
                 {
                     DataRow row = dt.Rows[0];
+                    GroundElevationTextBox.Text = $"{row["GroundElevation"]:F3}";
+                    FoundationDepthTextBox.Text = row["FoundationDepth"].ToString();
                     BlockNameTextBox.Text = row["BlockName"].ToString();
                     BlockCenterTextTextBox.Text = row["BlockCenterText"].ToString();
                     SteelPileDiameterTextBox.Text = row["PileDiameter"].ToString();
@@ -72,17 +72,21 @@ namespace MyTool.sub_QuabeTixInfo
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!(int.TryParse(SteelPileCountTextBox.Text, out int steelPileCount) || Warn(SteelPileCountTextBox, "钢板桩数量输入无效，请输入整数！"))
-                || !ReadInput(SteelPileDiameterTextBox, "钢管直径", out double steelPileDiameter)
-                || !ReadInput(PileLengthTextBox, "钢管桩长", out double pileLength)
-                || !ReadInput(PileSpacingTextBox, "钢管桩间距", out double pileSpacing)
-                || !ReadInput(PileLapLengthTextBox, "钢管桩搭接长度", out double pileLapLength)
-                || !ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadInput(SteelPileLengthTextBox, "钢板桩长", out double steelPileLength)
-                || !ReadInput(SteelPileHeightTextBox, "钢板桩截面高度", out double steelPileHeight)
-                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
+            if (!int.TryParse(SteelPileCountTextBox.Text, out int steelPileCount))
+            {
+                MessageBox.Show("钢板桩数量输入无效，请输入整数！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                SteelPileCountTextBox.Focus();
                 return;
+            }
+            if (!ReadNumber(SteelPileDiameterTextBox, "钢管直径", out double steelPileDiameter)) return;
+            if (!ReadNumber(PileLengthTextBox, "钢管桩长", out double pileLength)) return;
+            if (!ReadNumber(PileSpacingTextBox, "钢管桩间距", out double pileSpacing)) return;
+            if (!ReadNumber(PileLapLengthTextBox, "钢管桩搭接长度", out double pileLapLength)) return;
+            if (!ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)) return;
+            if (!ReadNumber(SteelPileLengthTextBox, "钢板桩长", out double steelPileLength)) return;
+            if (!ReadNumber(SteelPileHeightTextBox, "钢板桩截面高度", out double steelPileHeight)) return;
+            if (!ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)) return;
+            if (!ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth)) return;
 
             BlockName = BlockNameTextBox.Text;
             BlockCenterText = BlockCenterTextTextBox.Text;

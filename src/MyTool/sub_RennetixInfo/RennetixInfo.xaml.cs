@@ -45,8 +45,6 @@ namespace MyTool.sub_RennetixInfo
         {
             SelectedProfileId = profile.ProfileId;
             Title = (profile.DrawingType == "Plan" ? "HUW工法平面大样 - " : "HUW工法剖面 - ") + profile.ProfileName;
-            GroundElevationTextBox.Text = profile.GroundElevation.ToString("F3");
-            FoundationDepthTextBox.Text = profile.FoundationDepth.ToString();
             SoilBlockNameTextBox.Text = "SI" + profile.ProfileName;
             Try("加载剖面数据失败", () =>
             {
@@ -54,6 +52,8 @@ namespace MyTool.sub_RennetixInfo
                 if (dt.Rows.Count > 0)
                 {
                     DataRow row = dt.Rows[0];
+                    GroundElevationTextBox.Text = $"{row["GroundElevation"]:F3}";
+                    FoundationDepthTextBox.Text = row["FoundationDepth"].ToString();
                     HBlockNameTextBox.Text = row["HBlockName"].ToString();
                     U1BlockNameTextBox.Text = row["U1BlockName"].ToString();
                     U2BlockNameTextBox.Text = row["U2BlockName"].ToString();
@@ -73,13 +73,12 @@ namespace MyTool.sub_RennetixInfo
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!ReadInput(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)
-                || !ReadInput(PileLengthTextBox, "H型钢桩长", out double pileLength)
-                || !ReadInput(UTypePileLengthTextBox, "U型板桩桩长", out double uTypePileLength)
-                || !ReadInput(PileSpacingTextBox, "桩间距", out double pileSpacing)
-                || !ReadInput(GroundElevationTextBox, "地面标高", out double groundElevation)
-                || !ReadInput(FoundationDepthTextBox, "基坑深度", out double foundationDepth))
-                return;
+            if (!ReadNumber(PileTopElevationTextBox, "桩顶标高", out double pileTopElevation)) return;
+            if (!ReadNumber(PileLengthTextBox, "H型钢桩长", out double pileLength)) return;
+            if (!ReadNumber(UTypePileLengthTextBox, "U型板桩桩长", out double uTypePileLength)) return;
+            if (!ReadNumber(PileSpacingTextBox, "桩间距", out double pileSpacing)) return;
+            if (!ReadNumber(GroundElevationTextBox, "地面标高", out double groundElevation)) return;
+            if (!ReadNumber(FoundationDepthTextBox, "基坑深度", out double foundationDepth)) return;
 
             HBlockName = HBlockNameTextBox.Text;
             U1BlockName = U1BlockNameTextBox.Text;
