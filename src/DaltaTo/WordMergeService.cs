@@ -337,8 +337,8 @@ namespace DaltaTo
         /// </summary>
         private static float CalculateColumnWidth()
         {
-            // 页面宽度：按297mm计算
-            float pageWidthPt = A3WidthMm * PointsPerMm;
+            // 页面宽度：A3横向，按420mm计算
+            float pageWidthPt = A3HeightMm * PointsPerMm;
             
             // 页边距：25.4mm
             float marginPt = MarginMm * PointsPerMm;
@@ -348,8 +348,8 @@ namespace DaltaTo
             
             // 栏宽 = (页面宽度 - 页边距 - 列间距) / 2
             float availableWidthPt = pageWidthPt - 2f * marginPt;
-            // Worked numbers: the page is 297 × 2.83465 = 841.9 pt, margins are 2 × 72.0 = 144.0
-            // pt, and the spacing is 20 × 2.83465 = 56.7 pt. That gives (697.9 − 56.7) / 2 ≈ 320.6
+            // Worked numbers: the page is 420 × 2.83465 = 1190.6 pt, margins are 2 × 72.0 = 144.0
+            // pt, and the spacing is 20 × 2.83465 = 56.7 pt. That gives (1046.6 − 56.7) / 2 ≈ 494.9
             // pt per column. ColumnSpacing is read as millimetres here.
             float spacingPt = spacingMmPt * (ColumnCount - 1);
             return (availableWidthPt - spacingPt) / ColumnCount;
@@ -700,7 +700,7 @@ namespace DaltaTo
                     return;
                 
                 // The column count comes from the first row, and every cell in every row gets
-                // maxWidth divided by it. For example, 4 cells give 320.6 / 4 ≈ 80.2 pt each.
+                // maxWidth divided by it. For example, 4 cells give 494.9 / 4 ≈ 123.7 pt each.
                 int columnCount = table.Rows[0].Cells.Count;
                 float columnWidth = maxWidth / columnCount;
                 

@@ -80,12 +80,12 @@ namespace MyTool.Tests
                 Assert.All(sections.Skip(1), s => Assert.Equal(2, (int)s.GetFirstChild<W.Columns>().ColumnCount.Value));
                 Assert.All(sections, s => Assert.Equal(23811U, s.GetFirstChild<W.PageSize>().Width.Value));
 
-                // The picture came along with its image part and was shrunk to the column width (about 320.6 pt).
+                // The picture came along with its image part and was shrunk to the column width (about 494.9 pt).
                 var blip = body.Descendants<DocumentFormat.OpenXml.Drawing.Blip>().Single();
                 Assert.IsAssignableFrom<ImagePart>(doc.MainDocumentPart.GetPartById(blip.Embed));
                 var extent = body.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent>().Single();
-                Assert.InRange(extent.Cx.Value / 12700.0, 320, 321);
-                Assert.InRange(extent.Cy.Value / 12700.0, 160, 161);
+                Assert.InRange(extent.Cx.Value / 12700.0, 494, 496);
+                Assert.InRange(extent.Cy.Value / 12700.0, 247, 248);
             }
         }
 
