@@ -590,7 +590,7 @@ namespace MyTool
                                             debugWriter.AppendLine($"    段落内容: {paragraphText}");
 
                                             // 调试：测试正则表达式
-                                            var paishuRegex = new System.Text.RegularExpressions.Regex(@"排数(\d+)[：:]\s*(\d+(\.\d+)?)[;；]?");
+                                            var paishuRegex = new System.Text.RegularExpressions.Regex(@"(?<!肋)排数(\d+)[：:]\s*(\d+(\.\d+)?)[;；]?");
                                             var paishuMatches = paishuRegex.Matches(paragraphText);
                                             if (paishuMatches.Count > 0)
                                             {
@@ -764,7 +764,14 @@ namespace MyTool
                     // 保存调试日志到文件
                     string debugFilePath = Path.Combine(Path.GetDirectoryName(selectedFile),
                         Path.GetFileNameWithoutExtension(selectedFile) + "_debug.log");
-                    File.WriteAllText(debugFilePath, debugWriter.ToString());
+                    try
+                    {
+                        File.WriteAllText(debugFilePath, debugWriter.ToString());
+                    }
+                    catch (Exception logEx) when (logEx is IOException || logEx is UnauthorizedAccessException)
+                    {
+                        // 日志写入失败不影响读取结果
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -787,7 +794,14 @@ namespace MyTool
                     // 保存错误日志到文件（而不是桌面）
                     string errorFilePath = Path.Combine(Path.GetDirectoryName(selectedFile),
                         Path.GetFileNameWithoutExtension(selectedFile) + "_error.log");
-                    File.WriteAllText(errorFilePath, debugWriter.ToString());
+                    try
+                    {
+                        File.WriteAllText(errorFilePath, debugWriter.ToString());
+                    }
+                    catch (Exception logEx) when (logEx is IOException || logEx is UnauthorizedAccessException)
+                    {
+                        // 日志写入失败时仍显示错误信息
+                    }
 
                     MessageBox.Show($"读取文档发生错误：\n{ex.Message}\n\n详细错误信息已保存到：{errorFilePath}\n\n请检查日志文件以获取更多信息。", "错误", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
