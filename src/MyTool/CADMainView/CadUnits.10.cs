@@ -46,7 +46,7 @@ namespace MyTool.CADMainView
             // erased. Nothing is kept unless the transaction reaches Commit.
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                BlockTable bt = tr.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
+                BlockTable bt = tr.GetObject(db.BlockTableId, OpenMode.ForWrite) as BlockTable;
                 BlockTableRecord blockTableRecord = tr.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
 
                 // 存储块内实体ID
