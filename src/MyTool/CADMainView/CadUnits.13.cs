@@ -278,7 +278,12 @@ namespace MyTool.CADMainView
                         double diameter = blockInfo.Item5;
 
                         // 计算 桩长
-                        double pileLength = double.Parse(elevation) - double.Parse(excavationDepth);
+                        double elevationValue, excavationDepthValue;
+                        double pileLength = 0;
+                        if (double.TryParse(elevation, out elevationValue) && double.TryParse(excavationDepth, out excavationDepthValue))
+                        {
+                            pileLength = elevationValue - excavationDepthValue;
+                        }
 
                         // 在设置表格单元格之前，添加详细的调试信息确认循环中的变量值
                         ed.WriteMessage(string.Format("\n填充表格行 {0}: 块名={1}, 桩间距={2}, 桩顶={3}, 桩底={4}",
@@ -314,7 +319,10 @@ namespace MyTool.CADMainView
                             table.SetBlockTableRecordId(currentRow, 1, newBtr.ObjectId, false);
                             table.Cells[currentRow, 1].Alignment = CellAlignment.MiddleCenter;
                             // 应用计算出的比例
-                            table.SetBlockScale(currentRow, 1, scaleFactor);
+                            if (diameter > 0)
+                            {
+                                table.SetBlockScale(currentRow, 1, scaleFactor);
+                            }
                             table.SetBlockRotation(currentRow, 1, 0.0);
                         } else {
                             // 可选-如果找不到块定义，则不填写或填写占位符
