@@ -347,8 +347,12 @@ namespace MyTool.CADMainView
                             // 创建块参照记录
                             BlockTableRecord blockTableRecord = new BlockTableRecord();
                             // The block table must be open for write before Add; once upgraded it
-                            // stays open for write for the rest of the transaction.
-                            blockTable.UpgradeOpen();
+                            // stays open for write for the rest of the transaction, so only the
+                            // first row upgrades it.
+                            if (!blockTable.IsWriteEnabled)
+                            {
+                                blockTable.UpgradeOpen();
+                            }
                             blockTable.Add(blockTableRecord);
                             trans.AddNewlyCreatedDBObject(blockTableRecord, true);
                             
