@@ -274,9 +274,9 @@ namespace MyTool.CADMainView
                             // run adds new definitions to the drawing.
                             BlockTableRecord listCopyBlockTbr = new BlockTableRecord();
                             // The block table was opened for read above; it must be writable
-                            // before a definition can be added. This runs once per group that has
-                            // a matching block.
-                            listBlockTable.UpgradeOpen();
+                            // before a definition can be added. Later groups get the table already
+                            // writable, so it is upgraded only when still read-only.
+                            if (!listBlockTable.IsWriteEnabled) listBlockTable.UpgradeOpen();
                             listBlockTable.Add(listCopyBlockTbr);
                             trans.AddNewlyCreatedDBObject(listCopyBlockTbr, true);
 
