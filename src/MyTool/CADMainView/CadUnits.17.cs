@@ -334,8 +334,8 @@ namespace MyTool.CADMainView
                             BlockTableRecord tempBlockDef = new BlockTableRecord();
                             // The block table was opened read-only above and must be upgraded to
                             // write before Add. It is fetched again on each loop pass, so the
-                            // upgrade repeats for every row that has a legend.
-                            acBlkTbl.UpgradeOpen();
+                            // upgrade happens only while it is not yet open for write.
+                            if (!acBlkTbl.IsWriteEnabled) acBlkTbl.UpgradeOpen();
                             acBlkTbl.Add(tempBlockDef);
                             tr.AddNewlyCreatedDBObject(tempBlockDef, true);
                             
