@@ -342,7 +342,8 @@ namespace MyTool.CADMainView
                             // one reference to the original pile block at the origin. The table
                             // cell shows this wrapper. Each run adds these definitions to the
                             // drawing.
-                            bt.UpgradeOpen();
+                            if (!bt.IsWriteEnabled)
+                                bt.UpgradeOpen();
                             bt.Add(newBlockDef);
                             tr.AddNewlyCreatedDBObject(newBlockDef, true);
                             
