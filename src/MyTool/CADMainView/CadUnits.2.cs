@@ -97,7 +97,7 @@ namespace MyTool.CADMainView
                 //删除原始线条
                 foreach (ObjectId id1 in ms)
                 {
-                    if (id1 == dBPolyline.ObjectId || id1 == hatch.ObjectId)
+                    if (id1 == dBPolyline.ObjectId || id1 == hatch.ObjectId || id1 == dBTextNumber.ObjectId)
                     {
                         Entity e = tr.GetObject(id1, OpenMode.ForWrite) as Entity;
                         e.Erase();
