@@ -158,12 +158,12 @@ namespace MyTool.CADMainView
                                 break;
 
                             case "1268":
-                                // Reassigning the helpers drops the layer assignment, so the
-                                // "1268" and "865" entities take the database's current layer
-                                // rather than "HUW桩".
+                                // The reassigned helpers keep the layer assignment, so the
+                                // "1268" and "865" entities also go on "HUW桩".
                                 addLine = (x1, y1, x2, y2) =>
                                 {
                                     var l = new Line(new Point3d(x1, y1, 0), new Point3d(x2, y2, 0));
+                                    l.Layer = layerNamePile;
                                     btr.AppendEntity(l);
                                     trans.AddNewlyCreatedDBObject(l, true);
                                     originalIds.Add(l.ObjectId);
@@ -172,6 +172,7 @@ namespace MyTool.CADMainView
                                 addArc = (cx, cy, r, startDeg, endDeg) =>
                                 {
                                     var a = new Arc(new Point3d(cx, cy, 0), Vector3d.ZAxis, r, startDeg * Math.PI / 180.0, endDeg * Math.PI / 180.0);
+                                    a.Layer = layerNamePile;
                                     btr.AppendEntity(a);
                                     trans.AddNewlyCreatedDBObject(a, true);
                                     originalIds.Add(a.ObjectId);
@@ -211,6 +212,7 @@ namespace MyTool.CADMainView
                                 addLine = (x1, y1, x2, y2) =>
                                 {
                                     var l = new Line(new Point3d(x1, y1, 0), new Point3d(x2, y2, 0));
+                                    l.Layer = layerNamePile;
                                     btr.AppendEntity(l);
                                     trans.AddNewlyCreatedDBObject(l, true);
                                     originalIds.Add(l.ObjectId);
@@ -219,6 +221,7 @@ namespace MyTool.CADMainView
                                 addArc = (cx, cy, r, startDeg, endDeg) =>
                                 {
                                     var a = new Arc(new Point3d(cx, cy, 0), Vector3d.ZAxis, r, startDeg * Math.PI / 180.0, endDeg * Math.PI / 180.0);
+                                    a.Layer = layerNamePile;
                                     btr.AppendEntity(a);
                                     trans.AddNewlyCreatedDBObject(a, true);
                                     originalIds.Add(a.ObjectId);
