@@ -172,8 +172,8 @@ namespace MyTool.CADMainView
                             // The joint outline is placed for a 375 radius, so the offset is zero
                             // at the nominal size. For any other radius it shifts the outline
                             // sideways by the difference, keeping the joint on the outer edge. For
-                            // example, radius 380 moves it 5 to the right.
-                            double distance750 = radius - offset750;
+                            // example, radius 380 moves it 5 to the left.
+                            double distance750 = offset750 - radius;
                             // 创建小企口图层
                             string Planning750 = "小企口";
                             CreateLayer(trans, Planning750, 6);
@@ -274,9 +274,9 @@ namespace MyTool.CADMainView
                             // 计算小企口偏移量
                             double offset915 = 457.5; 
                             // Same rule as the 750 case, with 457.5 as the nominal radius. Radius
-                            // 450 from a 900 input gives -7.5, which pulls the joint in to the
+                            // 450 from a 900 input gives 7.5, which pulls the joint in to the
                             // smaller circle.
-                            double distance915 = (radius - offset915);
+                            double distance915 = (offset915 - radius);
                             // 创建小企口图层
                             string Planning915 = "小企口";
                             CreateLayer(trans, Planning915, 6);
@@ -373,7 +373,7 @@ namespace MyTool.CADMainView
                             double offset820 = 410; 
                             // Same rule with a 410 nominal radius. The outline coordinates below
                             // are the 915 ones moved 47.5 right.
-                            double distance820 = radius - offset820;
+                            double distance820 = offset820 - radius;
                             // 创建小企口图层
                             string Planning820 = "小企口";
                             CreateLayer(trans, Planning820, 6);
