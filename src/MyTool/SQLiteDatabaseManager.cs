@@ -760,10 +760,10 @@ namespace MyTool
                                     new SQLiteParameter("@ProfileId", row["ProfileId"]),
                                     new SQLiteParameter("@LayerNo", row["LayerNo"]),
                                     new SQLiteParameter("@SoilType", row["SoilType"] ?? DBNull.Value),
-                                    new SQLiteParameter("@SoilThickness", row["SoilThickness"] ?? DBNull.Value),
-                                    new SQLiteParameter("@SoilDensity", row["SoilDensity"] ?? DBNull.Value),
-                                    new SQLiteParameter("@Soil_C", row["Soil_C"] ?? DBNull.Value),
-                                    new SQLiteParameter("@Soil_fai", row["Soil_fai"] ?? DBNull.Value),
+                                    new SQLiteParameter("@SoilThickness", row.Table.Columns.Contains("SoilThickness") ? row["SoilThickness"] : DBNull.Value),
+                                    new SQLiteParameter("@SoilDensity", row.Table.Columns.Contains("SoilDensity") ? row["SoilDensity"] : DBNull.Value),
+                                    new SQLiteParameter("@Soil_C", row.Table.Columns.Contains("Soil_C") ? row["Soil_C"] : DBNull.Value),
+                                    new SQLiteParameter("@Soil_fai", row.Table.Columns.Contains("Soil_fai") ? row["Soil_fai"] : DBNull.Value),
                                     new SQLiteParameter("@CreatedTime", row["CreatedTime"])
                                 };
                                 
@@ -821,15 +821,16 @@ namespace MyTool
                                     INSERT INTO SlopeInfo (ProfileId, SlopeHeight, SlopeWidth, PlatformWidth, CreatedTime)
                                     VALUES (@ProfileId, @SlopeHeight, @SlopeWidth, @PlatformWidth, @CreatedTime)";
                                 
-                                // Only ProfileId and CreatedTime carry over from the old SlopeInfo
-                                // rows. SlopeHeight, SlopeWidth and PlatformWidth are written as
-                                // NULL, and SlopeId is renumbered.
+                                // ProfileId and CreatedTime carry over from the old SlopeInfo
+                                // rows. SlopeHeight, SlopeWidth and PlatformWidth carry over where
+                                // the old table had them and are NULL otherwise, and SlopeId is
+                                // renumbered.
                                 SQLiteParameter[] parameters = new SQLiteParameter[]
                                 {
                                     new SQLiteParameter("@ProfileId", row["ProfileId"]),
-                                    new SQLiteParameter("@SlopeHeight", DBNull.Value),
-                                    new SQLiteParameter("@SlopeWidth", DBNull.Value),
-                                    new SQLiteParameter("@PlatformWidth", DBNull.Value),
+                                    new SQLiteParameter("@SlopeHeight", row.Table.Columns.Contains("SlopeHeight") ? row["SlopeHeight"] : DBNull.Value),
+                                    new SQLiteParameter("@SlopeWidth", row.Table.Columns.Contains("SlopeWidth") ? row["SlopeWidth"] : DBNull.Value),
+                                    new SQLiteParameter("@PlatformWidth", row.Table.Columns.Contains("PlatformWidth") ? row["PlatformWidth"] : DBNull.Value),
                                     new SQLiteParameter("@CreatedTime", row["CreatedTime"])
                                 };
                                 
@@ -1446,6 +1447,7 @@ namespace MyTool
                 return 0;
 
             int updatedCount = 0;
+            bool wasClosed = connection.State != System.Data.ConnectionState.Open;
 
             try
             {
@@ -1505,11 +1507,9 @@ namespace MyTool
             }
             finally
             {
-                // The finally closes the connection even on success. ExecuteQuery and
-                // ExecuteNonQuery reopen it on their next call, but DeleteProfile and
-                // DeleteProfiles check the state and throw InvalidOperationException while it
-                // stays closed.
-                if (connection.State == System.Data.ConnectionState.Open)
+                // The finally closes the connection only when this method opened it, so a
+                // connection that was open before the call stays open for the other methods.
+                if (wasClosed && connection.State == System.Data.ConnectionState.Open)
                 {
                     connection.Close();
                 }
