@@ -45,6 +45,8 @@ namespace MyTool
 
                 // 关键：锁定文档，防止编辑器被暂时禁用
                 DocumentLock docLock = Application.DocumentManager.MdiActiveDocument.LockDocument();
+                try
+                {
 
                 // 创建土层表格实例
                 CADMainView.CadUnits.Table table = new CADMainView.CadUnits.Table();
@@ -142,6 +144,12 @@ namespace MyTool
                 CADMainView.CadUnits.DrawSoilColumInformation(doc, db, editor, blockName, table, insertPoint, siteDesignElevation, hasSiteElevation);
                 // This is the normal release of the lock, after the block has been created.
                 docLock.Dispose();
+                }
+                catch
+                {
+                    docLock.Dispose();
+                    throw;
+                }
             }
         }
  
@@ -1101,7 +1109,8 @@ namespace MyTool
 
                     // 锁定文档，防止编辑器被暂时禁用
                     DocumentLock docLock = Application.DocumentManager.MdiActiveDocument.LockDocument();
-
+                    try
+                    {
                     var areaPerBlockSquareMeters = wellsInfo.AreaPerBlockSquareMeters;
                     // Only "S" gives the square layout. Any other value, including null, gives the
                     // staggered layout.
@@ -1119,6 +1128,12 @@ namespace MyTool
 
                     // 释放对文档的锁定
                     docLock.Dispose();
+                    }
+                    catch
+                    {
+                        docLock.Dispose();
+                        throw;
+                    }
                 }
             }
             catch (Exception ex)
