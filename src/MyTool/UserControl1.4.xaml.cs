@@ -515,6 +515,11 @@ namespace MyTool
                     ed.WriteMessage($"块名称重复，请修改块名！ {blockName}");
                     return;
                 }
+                if (CADMainView.CadUnits.IsBlockNameExists(ed, db, window.JBBlockName))
+                {
+                    ed.WriteMessage($"搅拌桩块名称重复，请修改块名！ {window.JBBlockName}");
+                    return;
+                }
 
                 double pileDiameter = window.PileDiameter;
                 if (pileDiameter <= 0) { ed.WriteMessage("桩径值无效，请检查输入！ "); return; }
@@ -618,8 +623,8 @@ namespace MyTool
                             // Y = 中心 - 长度
                             double pileBottomY = jbCenterY - jbPileLength;
 
-                            // 计算标高数值：桩顶标高 - 桩长(mm→m)
-                            double bottomValue = pileTopElevation - (jbPileLength / 1000.0);
+                            // 计算标高数值：地面标高 - 桩长(mm→m)
+                            double bottomValue = groundElevation - (jbPileLength / 1000.0);
 
                             // 直线范围：从搅拌桩左边线开始向左延伸1500mm
                             double lineStartX = jbPileLeft - 1500.0;
