@@ -425,6 +425,9 @@ namespace MyTool
 					}
 					else
 					{
+						profileList.Clear();
+						milevelComponentList.Clear();
+
 						// 创建新的工程记录
 						currentProjectId = databaseManager.InsertProject(
 							currentProjectName,
@@ -595,9 +598,15 @@ namespace MyTool
                     return;
                 }
                 // 获取插入点
-                Autodesk.AutoCAD.Geometry.Point3d insertPoint = GetInsertPoint(ed, "请点击要插入块的位置");
-                CadUnits.CreateZKZPileBlock(acDoc, doc, ed, insertPoint, blockName, pileDiameter, blockCenterText, pileTopElevation, pileLength, pileSpacing);
-                documentLock.Dispose();
+                try
+                {
+                    Autodesk.AutoCAD.Geometry.Point3d insertPoint = GetInsertPoint(ed, "请点击要插入块的位置");
+                    CadUnits.CreateZKZPileBlock(acDoc, doc, ed, insertPoint, blockName, pileDiameter, blockCenterText, pileTopElevation, pileLength, pileSpacing);
+                }
+                finally
+                {
+                    documentLock.Dispose();
+                }
             }
         }
 
