@@ -193,6 +193,12 @@ namespace MyTool.sub_DrawSoilInfo
 
                 // 在后台线程加载土层数据
                 var soilLayers = await System.Threading.Tasks.Task.Run(() => GetSoilLayersWithCache(profileId));
+
+                ProfileInfo currentProfile = ProfileListView.SelectedItem as ProfileInfo;
+                if (currentProfile == null || currentProfile.ProfileId != profileId)
+                {
+                    return;
+                }
                 
                 // 在UI线程更新土层列表
                 this.Dispatcher.Invoke(() =>
@@ -233,13 +239,16 @@ namespace MyTool.sub_DrawSoilInfo
             try
             {
                 // 检查缓存中是否已有数据
-                if (soilLayerCache.ContainsKey(profileId))
+                lock (soilLayerCache)
                 {
-                    // The same list instance is returned on every hit, so SoilInf.ItemsSource and
-                    // later SelectedSoilLayers hold the cached object itself. An empty list is
-                    // cached too, so a profile without layers is not queried again until the cache
-                    // is cleared.
-                    return soilLayerCache[profileId];
+                    if (soilLayerCache.ContainsKey(profileId))
+                    {
+                        // The same list instance is returned on every hit, so SoilInf.ItemsSource and
+                        // later SelectedSoilLayers hold the cached object itself. An empty list is
+                        // cached too, so a profile without layers is not queried again until the cache
+                        // is cleared.
+                        return soilLayerCache[profileId];
+                    }
                 }
 
                 // 从数据库加载
@@ -264,7 +273,10 @@ namespace MyTool.sub_DrawSoilInfo
                 }
 
                 // 存储到缓存
-                soilLayerCache[profileId] = soilLayers;
+                lock (soilLayerCache)
+                {
+                    soilLayerCache[profileId] = soilLayers;
+                }
                 return soilLayers;
             }
             catch (Exception ex)
@@ -278,7 +290,10 @@ namespace MyTool.sub_DrawSoilInfo
         /// </summary>
         private void ClearSoilLayerCache()
         {
-            soilLayerCache.Clear();
+            lock (soilLayerCache)
+            {
+                soilLayerCache.Clear();
+            }
         }
 
         /// <summary>
