@@ -466,8 +466,8 @@ namespace MyTool.sub_GetMileVelInfo
             // 提取梁号
             if (paragraphText.Contains("梁号"))
             {
-                // This returns the token after the first "梁号" up to the next whitespace or
-                // separator, so a value written with a space after a colon yields only the colon.
+                // This returns the token after the first "梁号" and any leading colon, up to the
+                // next whitespace or separator.
                 string beamNo = ExtractTextAfterKeyword(paragraphText, "梁号");
                 if (!string.IsNullOrEmpty(beamNo))
                 {
@@ -507,12 +507,12 @@ namespace MyTool.sub_GetMileVelInfo
             }
 
             // 提取w(mm)
-            if (paragraphText.Contains("w(mm)") || paragraphText.Contains("w"))
+            if (paragraphText.Contains("w(mm)"))
             {
-                // Any paragraph containing the letter "w" passes this check. The token after its
-                // first "w" overwrites the earlier value each time, so the last such paragraph
+                // Any paragraph containing "w(mm)" passes this check. The token after its
+                // first "w(mm)" overwrites the earlier value each time, so the last such paragraph
                 // wins.
-                string wValue = ExtractTextAfterKeyword(paragraphText, "w");
+                string wValue = ExtractTextAfterKeyword(paragraphText, "w(mm)");
                 if (!string.IsNullOrEmpty(wValue))
                 {
                     componentParams["w(mm)"] = wValue;
@@ -672,12 +672,12 @@ namespace MyTool.sub_GetMileVelInfo
         // 辅助方法：提取关键词后的文本
         private string ExtractTextAfterKeyword(string text, string keyword)
         {
-            // This returns an empty string when the keyword is missing. A leading separator such
-            // as ":" is kept as part of the value.
+            // This returns an empty string when the keyword is missing. A leading ":" and the
+            // whitespace after it are skipped before the value.
             int index = text.IndexOf(keyword);
             if (index < 0) return "";
 
-            string after = text.Substring(index + keyword.Length).Trim();
+            string after = text.Substring(index + keyword.Length).Trim().TrimStart(':', '：').Trim();
             // 提取到分隔符为止
             char[] delimiters = new char[] { ' ', '\t', ',', ';', '，', '；', '\r', '\n' };
             int delimiterIndex = after.IndexOfAny(delimiters);
