@@ -436,12 +436,19 @@ namespace MyTool.sub_启明星信息导入
                                         if (supportingDataList != null)
                                         {
                                             int supIdx = 0;
+                                            bool pastSupportList = false;
                                             foreach (Section sec2 in doc.Sections)
                                             {
                                                 foreach (var child in sec2.Body.ChildObjects)
                                                 {
                                                     if (child is Spire.Doc.Table tab)
                                                     {
+                                                        if (tab == table)
+                                                        {
+                                                            pastSupportList = true;
+                                                            continue;
+                                                        }
+                                                        if (!pastSupportList) continue;
                                                         bool hasHeaderSeq = false;
                                                         foreach (TableRow r in tab.Rows)
                                                         {
@@ -458,9 +465,9 @@ namespace MyTool.sub_启明星信息导入
                                                         // Any table in the document counts as a member
                                                         // detail table if some cell reads exactly "序号" and
                                                         // it has at least 10 rows. Tables are taken in
-                                                        // document order across all sections. That includes
-                                                        // tables before the heading, and the support list
-                                                        // table itself if it meets the test. The nth such
+                                                        // document order across all sections. Only tables
+                                                        // after the support list table are considered;
+                                                        // that table and those before it are passed over. The nth such
                                                         // table applies to the nth support row, and tables
                                                         // beyond the support count are ignored.
                                                         if (hasHeaderSeq && tab.Rows.Count >= 10 && supIdx < supportingDataList.Count)
