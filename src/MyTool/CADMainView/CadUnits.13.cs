@@ -306,7 +306,11 @@ namespace MyTool.CADMainView
                             // cell then shows that wrapper record and not the pile block record
                             // itself.
                             BlockTableRecord newBtr = new BlockTableRecord();
-                            bt.UpgradeOpen();
+                            // 块表在首行升级为可写后保持可写，之后各行不再升级
+                            if (!bt.IsWriteEnabled)
+                            {
+                                bt.UpgradeOpen();
+                            }
                             bt.Add(newBtr);
                             trans.AddNewlyCreatedDBObject(newBtr, true);
                             BlockReference blockRef = new BlockReference(Point3d.Origin, btrId);

@@ -231,12 +231,11 @@ namespace MyTool.CADMainView
                                 }
                             }
 
-                            // double.Parse throws on any non-numeric attribute text. The exception
-                            // lands in the outer catch, and because the transaction is not
-                            // committed, no table is created. A missing attribute keeps "0.00" and
-                            // parses as zero.
-                            double weakDepthNumber = double.Parse(weakDepth);
-                            double strongDepthNumber = double.Parse(strongDepth);
+                            // Non-numeric attribute text counts as zero. A missing attribute keeps
+                            // "0.00" and parses as zero too.
+                            double weakDepthNumber, strongDepthNumber;
+                            double.TryParse(weakDepth, out weakDepthNumber);
+                            double.TryParse(strongDepth, out strongDepthNumber);
                             // The pile length shown is only the sum of the two reinforcement
                             // depths. Top and bottom elevations do not enter it.
                             double pileLengthNumber = weakDepthNumber + strongDepthNumber;
@@ -477,8 +476,11 @@ namespace MyTool.CADMainView
                             // 创建一个包装块记录
                             BlockTableRecord wrapperRecord = new BlockTableRecord();
                             
-                            // 临时解锁块表以添加新记录
-                            bt.UpgradeOpen();
+                            // 临时解锁块表以添加新记录（首行升级后保持可写）
+                            if (!bt.IsWriteEnabled)
+                            {
+                                bt.UpgradeOpen();
+                            }
                             bt.Add(wrapperRecord);
                             trans.AddNewlyCreatedDBObject(wrapperRecord, true);
                             
