@@ -71,8 +71,8 @@ namespace MyTool
                 DocumentLock docLock = AcadApp.DocumentManager.MdiActiveDocument.LockDocument();
                 // 处理块名输入 只用更新块名
                 string BLOCKNAME = drawJbzInfoWindow.BlockName; // 使用kr插入的块名。该控件已经在窗口类DrawJbzInfo中定义，直接获取即可
-                // Every early return below disposes the lock itself, because this handler has no
-                // finally block; a new exit path must do the same or the document stays locked.
+                // Every early return below disposes the lock itself; only the drawing call at the
+                // end releases it in a finally block.
                 if (IsBlockNameExists(ed, db, BLOCKNAME)) // 检查块名是否已存在
                 {
                     ed.WriteMessage(@"块名称重复，请修改块名！ " + BLOCKNAME);
@@ -135,10 +135,16 @@ namespace MyTool
                     docLock.Dispose();
                     return;
                 }
-                // 使用CreateJBZPileBlock方法
-                CreateJBZPileBlock(doc, db, ed, insertPoint, BLOCKNAME, blockCenterText, pileType, pileTopElevation, pileLength, pileSpacing, weakHardeningDepth); // 调用更新后的CreateJBZPileBlock方法
-                // 解除文档锁定
-                docLock.Dispose();
+                try
+                {
+                    // 使用CreateJBZPileBlock方法
+                    CreateJBZPileBlock(doc, db, ed, insertPoint, BLOCKNAME, blockCenterText, pileType, pileTopElevation, pileLength, pileSpacing, weakHardeningDepth); // 调用更新后的CreateJBZPileBlock方法
+                }
+                finally
+                {
+                    // 解除文档锁定
+                    docLock.Dispose();
+                }
             }
         }
 

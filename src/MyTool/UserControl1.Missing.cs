@@ -92,7 +92,7 @@ namespace MyTool
                     trans.AddNewlyCreatedDBObject(line, true);
                     trans.Commit();
                 }
-                CadUnits.CreateElevation(doc, db, ed, jbBottomStart, (pileTopElevation - jbPileLength / 1000.0).ToString("F2"));
+                CadUnits.CreateElevation(doc, db, ed, jbBottomStart, (groundElevation - jbPileLength / 1000.0).ToString("F2"));
 
                 // 型号 "700*300*13*24" 的剖面按 "700" 型绘制（与平面大样取法相同）
                 double steelWidth = ParseHSteelWidth(window.SteelModel);
