@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -72,6 +73,49 @@ namespace MyTool.Tests
                 Assert.Equal(new List<int> { 1, 2, 3 }, Column(profiles, "ProfileIndex"));
                 Assert.Empty(db.GetSoilLayersByProfile(ids[1]).Rows);
                 Assert.Empty(db.GetConcreteSupportParams(supportingId).Rows);
+            }
+        }
+
+        [Fact]
+        public void OpenOldProject_RebuildsSoilAndSlopeTablesWithTheirValues()
+        {
+            int profileId;
+            using (var db = new SQLiteDatabaseManager(dbPath))
+            {
+                profileId = db.InsertProfile(db.InsertProject("新建工程", dbPath), "1-1剖面", "钻孔灌注桩", 1);
+                var p = new[] { new SQLiteParameter("@ProfileId", profileId), new SQLiteParameter("@Value", 2.5), new SQLiteParameter("@Time", "2024-01-01 08:00:00") };
+                // 旧版表：土层缺 Soil_fai，放坡缺 PlatformWidth
+                db.ExecuteNonQuery("DROP TABLE SoilLayer");
+                db.ExecuteNonQuery("CREATE TABLE SoilLayer (LayerId INTEGER PRIMARY KEY AUTOINCREMENT, ProfileId INTEGER NOT NULL, LayerNo TEXT NOT NULL, SoilType TEXT, SoilThickness REAL, SoilDensity REAL, Soil_C REAL, CreatedTime TEXT NOT NULL)");
+                db.ExecuteNonQuery("INSERT INTO SoilLayer (ProfileId, LayerNo, SoilType, SoilThickness, SoilDensity, Soil_C, CreatedTime) VALUES (@ProfileId, '1', '粉质黏土', @Value, @Value, @Value, @Time)", p);
+                db.ExecuteNonQuery("DROP TABLE SlopeInfo");
+                db.ExecuteNonQuery("CREATE TABLE SlopeInfo (SlopeId INTEGER PRIMARY KEY AUTOINCREMENT, ProfileId INTEGER NOT NULL, SlopeHeight REAL, SlopeWidth REAL, CreatedTime TEXT NOT NULL)");
+                db.ExecuteNonQuery("INSERT INTO SlopeInfo (ProfileId, SlopeHeight, SlopeWidth, CreatedTime) VALUES (@ProfileId, @Value, @Value, @Time)", p);
+            }
+
+            using (var db = new SQLiteDatabaseManager(dbPath))
+            {
+                DataRow layer = Assert.Single(db.GetSoilLayersByProfile(profileId).Rows.Cast<DataRow>());
+                Assert.Equal(2.5, Convert.ToDouble(layer["Soil_C"]));
+                Assert.Equal(DBNull.Value, layer["Soil_fai"]);
+                DataRow slope = Assert.Single(db.GetSlopeInfoByProfileId(profileId).Rows.Cast<DataRow>());
+                Assert.Equal(2.5, Convert.ToDouble(slope["SlopeWidth"]));
+            }
+        }
+
+        [Fact]
+        public void BatchElevationUpdate_LeavesTheProjectOpenForDeleting()
+        {
+            using (var db = new SQLiteDatabaseManager(dbPath))
+            {
+                int projectId = db.InsertProject("新建工程", dbPath);
+                int a = db.InsertProfile(projectId, "P1", "钻孔灌注桩", 1, 5, 3), b = db.InsertProfile(projectId, "P2", "钻孔灌注桩", 2, 5, 3);
+
+                Assert.Equal(1, db.UpdateProfileElevationInfoBatch(new Dictionary<int, (double, double)> { { a, (6.5, 3.2) } }));
+                db.DeleteProfile(b);
+
+                DataRow profile = db.GetProfilesByProject(projectId).Rows.Cast<DataRow>().Single();
+                Assert.Equal(6.5, Convert.ToDouble(profile["FoundationDepth"]));
             }
         }
 

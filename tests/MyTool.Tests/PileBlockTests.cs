@@ -24,7 +24,8 @@ namespace MyTool.Tests
             Assert.Equal(new Dictionary<string, string> { ["桩顶标高"] = "-1.50", ["桩底标高"] = "-19.50" }, Placed("GzzS01"));
             Assert.Equal(P0, Refs("GzzS01")[0].Position);
             Assert.Single(BlockContent("GzzS01").OfType<Hatch>());
-            Assert.Empty(Model.OfType<Hatch>()); // the drawn outline and hatch moved into the block
+            Assert.Empty(Model.OfType<Hatch>()); // the drawn outline, hatch and label moved into the block
+            Assert.Empty(Model.OfType<DBText>());
         }
 
         [Fact]
@@ -61,6 +62,10 @@ namespace MyTool.Tests
             var a = Placed("PC01");
             Assert.Equal("-16.00", a["桩底标高"]);
             Assert.Equal("800", a["钢管直径"]);
+            // Φ800 is drawn in the 820 branch: both joints touch the 400 circle
+            var joints = BlockContent("PC01").OfType<Polyline>().Where(p => p.Layer == "小企口").ToList();
+            Assert.Equal(2, joints.Count);
+            Assert.All(joints, j => Assert.Equal(400, Enumerable.Range(0, j.NumberOfVertices).Min(i => System.Math.Abs(j.GetPoint2dAt(i).X)), 3));
             Assert.Equal("-16.00", Placed("PCS01")["桩底标高"]);
         }
 
@@ -74,6 +79,20 @@ namespace MyTool.Tests
             Assert.Equal(2, Refs("RennetixP01").Count);
             Assert.Equal("H700*300", Attrs(Refs("RennetixP01")[0])["H型钢类型"]);
             Assert.Equal("-16.00", Placed("RennetixS01")["桩底标高"]);
+        }
+
+        [Fact]
+        public void RennetixU1268And865LinesLieOnThePileLayer()
+        {
+            CadUnits.CreateRENNETIXPileBlock(Doc, Db, Ed, P0, "RennetixP01", "R", "1268", -1.0, 15000, 1200, 12000, "", "U1268", double.NaN);
+            CadUnits.CreateRENNETIXPileBlock(Doc, Db, Ed, P0, "RennetixP02", "R", "865", -1.0, 15000, 1200, 12000, "", "U865", double.NaN);
+
+            foreach (string name in new[] { "RennetixP01", "RennetixP02" })
+            {
+                var lines = BlockContent(name).Where(e => e is Line || e is Arc).ToList();
+                Assert.NotEmpty(lines);
+                Assert.All(lines, e => Assert.Equal("HUW桩", e.Layer));
+            }
         }
 
         [Fact]
