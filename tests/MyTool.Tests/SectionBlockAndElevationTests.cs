@@ -11,7 +11,7 @@ namespace MyTool.Tests
     /// <summary>The four CadUnits methods the section and plan jobs call: the mixing-pile section block, the
     /// H-steel plan and section blocks, and the elevation lines and symbols drawn from one parameter object.</summary>
     [Collection("AutoCAD")]
-    public class CadUnitsMissingMethodsTests
+    public class SectionBlockAndElevationTests
     {
         private readonly Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Add("missing.dwg");
         private Database Db => doc.Database;
