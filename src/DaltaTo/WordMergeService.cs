@@ -120,7 +120,7 @@ namespace DaltaTo
                         // still takes a heading number and a matching page.
                         section.PageSetup.PageSize = PageSize.A3;
                         section.PageSetup.Orientation = PageOrientation.Landscape;
-                        section.Columns.Populate(2, ColumnSpacing);
+                        section.Columns.Populate(ColumnCount, ColumnSpacing);
                         section.PageSetup.Margins.Top = 70.875f;
                         section.PageSetup.Margins.Bottom = 70.875f;
                         section.PageSetup.Margins.Left = 70.875f;

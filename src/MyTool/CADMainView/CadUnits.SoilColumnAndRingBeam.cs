@@ -473,7 +473,7 @@ namespace MyTool.CADMainView
 
                 // 绘制文字，命名+尺寸
                 DBText textName = new DBText();
-                textName.TextString = $"砼圈梁（{name.ToString()}）";
+                textName.TextString = $"砼圈梁（{name}）";
                 textName.HorizontalMode = TextHorizontalMode.TextLeft;
                 textName.VerticalMode = TextVerticalMode.TextBottom;
                 textName.Height = 350;
