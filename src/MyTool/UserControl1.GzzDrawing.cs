@@ -571,11 +571,6 @@ namespace MyTool
                 try
                 {
                     string jbBlockName = window.JBBlockName;
-                    if (CADMainView.CadUnits.IsBlockNameExists(ed, db, jbBlockName))
-                    {
-                        ed.WriteMessage($"搅拌桩块名称重复，请修改块名！ {jbBlockName}");
-                        return;
-                    }
 
                     double jbPileDiameter = window.JBPileDiameter;
                     if (jbPileDiameter <= 0) { ed.WriteMessage("搅拌桩径值无效，请检查输入！ "); return; }
