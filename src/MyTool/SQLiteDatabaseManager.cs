@@ -760,10 +760,10 @@ namespace MyTool
                                     new SQLiteParameter("@ProfileId", row["ProfileId"]),
                                     new SQLiteParameter("@LayerNo", row["LayerNo"]),
                                     new SQLiteParameter("@SoilType", row["SoilType"] ?? DBNull.Value),
-                                    new SQLiteParameter("@SoilThickness", row.Table.Columns.Contains("SoilThickness") ? row["SoilThickness"] : DBNull.Value),
-                                    new SQLiteParameter("@SoilDensity", row.Table.Columns.Contains("SoilDensity") ? row["SoilDensity"] : DBNull.Value),
-                                    new SQLiteParameter("@Soil_C", row.Table.Columns.Contains("Soil_C") ? row["Soil_C"] : DBNull.Value),
-                                    new SQLiteParameter("@Soil_fai", row.Table.Columns.Contains("Soil_fai") ? row["Soil_fai"] : DBNull.Value),
+                                    new SQLiteParameter("@SoilThickness", GetBackupValue(row, "SoilThickness")),
+                                    new SQLiteParameter("@SoilDensity", GetBackupValue(row, "SoilDensity")),
+                                    new SQLiteParameter("@Soil_C", GetBackupValue(row, "Soil_C")),
+                                    new SQLiteParameter("@Soil_fai", GetBackupValue(row, "Soil_fai")),
                                     new SQLiteParameter("@CreatedTime", row["CreatedTime"])
                                 };
                                 
@@ -828,9 +828,9 @@ namespace MyTool
                                 SQLiteParameter[] parameters = new SQLiteParameter[]
                                 {
                                     new SQLiteParameter("@ProfileId", row["ProfileId"]),
-                                    new SQLiteParameter("@SlopeHeight", row.Table.Columns.Contains("SlopeHeight") ? row["SlopeHeight"] : DBNull.Value),
-                                    new SQLiteParameter("@SlopeWidth", row.Table.Columns.Contains("SlopeWidth") ? row["SlopeWidth"] : DBNull.Value),
-                                    new SQLiteParameter("@PlatformWidth", row.Table.Columns.Contains("PlatformWidth") ? row["PlatformWidth"] : DBNull.Value),
+                                    new SQLiteParameter("@SlopeHeight", GetBackupValue(row, "SlopeHeight")),
+                                    new SQLiteParameter("@SlopeWidth", GetBackupValue(row, "SlopeWidth")),
+                                    new SQLiteParameter("@PlatformWidth", GetBackupValue(row, "PlatformWidth")),
                                     new SQLiteParameter("@CreatedTime", row["CreatedTime"])
                                 };
                                 
@@ -849,6 +849,14 @@ namespace MyTool
             {
                 // 静默处理表结构更新失败的情况
             }
+        }
+
+        /// <summary>
+        /// 取备份行中的列值，旧表没有该列时返回DBNull
+        /// </summary>
+        private static object GetBackupValue(DataRow row, string columnName)
+        {
+            return row.Table.Columns.Contains(columnName) ? row[columnName] : DBNull.Value;
         }
 
         /// <summary>
