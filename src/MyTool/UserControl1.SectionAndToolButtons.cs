@@ -1125,14 +1125,11 @@ namespace MyTool
                  textLabel,
                  colorCode,
                  lineTypeScale);
-
-                    // 释放对文档的锁定
-                    docLock.Dispose();
                     }
-                    catch
+                    finally
                     {
+                        // 释放对文档的锁定
                         docLock.Dispose();
-                        throw;
                     }
                 }
             }
